@@ -1,0 +1,44 @@
+using System;
+
+namespace Caxixi.Studio
+{
+    /// <summary>
+    /// High resolution Time
+    /// </summary>
+    public static class Time
+    {
+        static Time()
+        {
+            // Sync up with system clock rollover so that time values will always result
+            // in exactly the right second, but with millisecond values being relative 
+            // to the tick counter
+            int startSecond, endSecond;
+            DateTime now = System.DateTime.Now;
+            startSecond = now.Second;
+            // This busy-waits up to one second for the clock's second to change, then records the
+            // tick counter's millisecond phase at that rollover.
+            do
+            {
+                now = System.DateTime.Now;
+                endSecond = now.Second;
+            } while (startSecond == endSecond);
+            _Offset = Environment.TickCount % 1000;
+        }
+        
+        public static DateTime Now
+        {
+            get
+            {
+                int browserTickMs = Environment.TickCount % 1000;
+                // The milliseconds are counted since the recorded phase. For example, _Offset 700
+                // and a tick remainder of 200 give 1000 - 500 = 500 ms.
+                int offsetMs = (browserTickMs >= _Offset) ? 
+                    browserTickMs - _Offset : 1000 - (_Offset - browserTickMs);
+                DateTime now = System.DateTime.Now;
+                return new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, offsetMs);
+            }
+        }
+
+        private static int _Offset;
+    }
+}
