@@ -22,8 +22,8 @@ namespace Caxixi.Motion
         {
             bool ok;
 
-            SetResult result = Accelerometer.GetVector(ref _CurrGVector);
-            if (result != SetResult.SUCCESS) ok = false;
+            SmiResultCode result = Accelerometer.GetVector(ref _CurrGVector);
+            if (result != SmiResultCode.Success) ok = false;
 
             else
             {

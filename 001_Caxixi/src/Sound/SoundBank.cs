@@ -37,7 +37,7 @@ namespace Caxixi.Sound
             {
                 int idx = (int)iType;
 
-                if (iSound != InstrumentSound.eNull)
+                if (iSound != InstrumentSound.eNone)
                 {
                     for (int i = 0; i < _NumBuffers; ++i)
                     {
@@ -66,7 +66,7 @@ namespace Caxixi.Sound
         public bool LoadInstrument(Instrument iInstrument) //Loads all, synchronizes SoundBank & Instrument
 		{
             InstrumentSound sound = iInstrument.InstrumentBottomSound;
-			if(sound != InstrumentSound.eNull)
+			if(sound != InstrumentSound.eNone)
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
@@ -76,7 +76,7 @@ namespace Caxixi.Sound
 			}
 
 			sound = iInstrument.InstrumentTopSound;
-			if(sound != InstrumentSound.eNull)
+			if(sound != InstrumentSound.eNone)
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
@@ -86,7 +86,7 @@ namespace Caxixi.Sound
 			}
 
 			sound = iInstrument.InstrumentLeftSound;
-			if(sound != InstrumentSound.eNull)
+			if(sound != InstrumentSound.eNone)
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
@@ -96,7 +96,7 @@ namespace Caxixi.Sound
 			}
 
 			sound = iInstrument.InstrumentRightSound;
-			if(sound != InstrumentSound.eNull)
+			if(sound != InstrumentSound.eNone)
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
@@ -106,7 +106,7 @@ namespace Caxixi.Sound
 			}
 
 			sound = iInstrument.InstrumentDownSound;
-			if(sound != InstrumentSound.eNull)
+			if(sound != InstrumentSound.eNone)
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
@@ -116,7 +116,7 @@ namespace Caxixi.Sound
 			}
 
 			sound = iInstrument.InstrumentUpSound;
-			if(sound != InstrumentSound.eNull)
+			if(sound != InstrumentSound.eNone)
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
@@ -152,7 +152,7 @@ namespace Caxixi.Sound
 		/// </summary>
 		public bool Play(InstrumentSound iSound)
 		{
-			if(iSound != InstrumentSound.eNull)
+			if(iSound != InstrumentSound.eNone)
 			{
                 System.Media.SoundPlayer tonePlayer = new System.Media.SoundPlayer();
                 tonePlayer.SoundLocation = GetPatchLocation(iSound);
@@ -191,38 +191,38 @@ namespace Caxixi.Sound
 			_PatchLocation[(int)InstrumentSound.eSleighBell] = soundFolder + "SleighBell\\SleighBell.wav";
 			_PatchLocation[(int)InstrumentSound.eTambourine] = soundFolder + "Tambourine\\Tambourine.wav";
 			_PatchLocation[(int)InstrumentSound.eCastanet] = soundFolder + "Castanet\\castanet.wav";
-			_PatchLocation[(int)InstrumentSound.eClave] = soundFolder + "Claves\\claves.wav";
+			_PatchLocation[(int)InstrumentSound.eClaves] = soundFolder + "Claves\\claves.wav";
 			_PatchLocation[(int)InstrumentSound.eGuiroLong] = soundFolder + "Guiro\\GuiroLong.wav";
 			_PatchLocation[(int)InstrumentSound.eGuiroShort] = soundFolder + "Guiro\\GuiroShort.wav";
 			_PatchLocation[(int)InstrumentSound.eVibraSlap] = soundFolder + "VibraSlap\\VibraSlap.wav";
 			_PatchLocation[(int)InstrumentSound.eWoodblock] = soundFolder + "Woodblock\\Woodblock.wav";
-			_PatchLocation[(int)InstrumentSound.eAgogoBell1] = soundFolder + "Agogo\\agogo1.wav";
-			_PatchLocation[(int)InstrumentSound.eAgogoBell5] = soundFolder + "Agogo\\agogo5.wav";
+			_PatchLocation[(int)InstrumentSound.eAgogoLo] = soundFolder + "Agogo\\agogo1.wav";
+			_PatchLocation[(int)InstrumentSound.eAgogoHi] = soundFolder + "Agogo\\agogo5.wav";
 			_PatchLocation[(int)InstrumentSound.eTriangle] = soundFolder + "Triangle\\Triangle.wav";
-			_PatchLocation[(int)InstrumentSound.eGong] = soundFolder + "Gong\\LargeGong.wav";
-			_PatchLocation[(int)InstrumentSound.eCuicaHigh] = soundFolder + "Cuica\\CuicaHigh.wav";
-			_PatchLocation[(int)InstrumentSound.eCuicaLow] = soundFolder + "Cuica\\CuicaLow.wav";
-			_PatchLocation[(int)InstrumentSound.eWhistleLong] = soundFolder + "SambaWhistle\\SambaWhistleLong.wav";
-			_PatchLocation[(int)InstrumentSound.eWhistleShort] = soundFolder + "SambaWhistle\\SambaWhistleShort.wav";
-			_PatchLocation[(int)InstrumentSound.eBongoHigh] = soundFolder + "Bongo\\BongoHigh.wav";
-			_PatchLocation[(int)InstrumentSound.eBongoLow] = soundFolder + "Bongo\\BongoLow.wav";
-			_PatchLocation[(int)InstrumentSound.eTimbaleHigh] = soundFolder + "Timbale\\TimbaleHigh.wav";
-			_PatchLocation[(int)InstrumentSound.eTimbaleLow] = soundFolder + "Timbale\\TimbaleLow.wav";
-			_PatchLocation[(int)InstrumentSound.eTimbaleSide] = soundFolder + "Timbale\\TimbaleSide.wav";
-			_PatchLocation[(int)InstrumentSound.eCongaHighMute] = soundFolder + "Conga\\congaHighMute.wav";
-			_PatchLocation[(int)InstrumentSound.eCongaHighOpen] = soundFolder + "Conga\\CongaHighOpen.wav";
-			_PatchLocation[(int)InstrumentSound.eCongaLowOpen] = soundFolder + "Conga\\CongaLowOpen.wav";
-			_PatchLocation[(int)InstrumentSound.eCongaHighSlap] = soundFolder + "Conga\\CongaHighSlap.wav";
-			_PatchLocation[(int)InstrumentSound.eSurdoMute] = soundFolder + "Surdo\\SurdoMute.wav";
-			_PatchLocation[(int)InstrumentSound.eSurdoOpen] = soundFolder + "Surdo\\SurdoOpen.wav";
+			_PatchLocation[(int)InstrumentSound.eLargeGong] = soundFolder + "Gong\\LargeGong.wav";
+			_PatchLocation[(int)InstrumentSound.eCuicaHi] = soundFolder + "Cuica\\CuicaHigh.wav";
+			_PatchLocation[(int)InstrumentSound.eCuicaLo] = soundFolder + "Cuica\\CuicaLow.wav";
+			_PatchLocation[(int)InstrumentSound.eSambaWhistleLong] = soundFolder + "SambaWhistle\\SambaWhistleLong.wav";
+			_PatchLocation[(int)InstrumentSound.eSambaWhistleShort] = soundFolder + "SambaWhistle\\SambaWhistleShort.wav";
+			_PatchLocation[(int)InstrumentSound.eBongoHi] = soundFolder + "Bongo\\BongoHigh.wav";
+			_PatchLocation[(int)InstrumentSound.eBongoLo] = soundFolder + "Bongo\\BongoLow.wav";
+			_PatchLocation[(int)InstrumentSound.eTimbaleHi] = soundFolder + "Timbale\\TimbaleHigh.wav";
+			_PatchLocation[(int)InstrumentSound.eTimbaleLo] = soundFolder + "Timbale\\TimbaleLow.wav";
+			_PatchLocation[(int)InstrumentSound.eTimbaleSd] = soundFolder + "Timbale\\TimbaleSide.wav";
+			_PatchLocation[(int)InstrumentSound.eCongaHiMt] = soundFolder + "Conga\\congaHighMute.wav";
+			_PatchLocation[(int)InstrumentSound.eCongaHiOp] = soundFolder + "Conga\\CongaHighOpen.wav";
+			_PatchLocation[(int)InstrumentSound.eCongaLoOp] = soundFolder + "Conga\\CongaLowOpen.wav";
+			_PatchLocation[(int)InstrumentSound.eCongaHiSlap] = soundFolder + "Conga\\CongaHighSlap.wav";
+			_PatchLocation[(int)InstrumentSound.eSurdoMt] = soundFolder + "Surdo\\SurdoMute.wav";
+			_PatchLocation[(int)InstrumentSound.eSurdoOp] = soundFolder + "Surdo\\SurdoOpen.wav";
 			_PatchLocation[(int)InstrumentSound.eTablaBaayanSlide] = soundFolder + "Tabla\\TablaBaayanSlide.wav";
 			_PatchLocation[(int)InstrumentSound.eTablaDaayanOpen] = soundFolder + "Tabla\\TablaDaayanOpen.wav";
 			_PatchLocation[(int)InstrumentSound.eTablaDaayanCenter] = soundFolder + "Tabla\\TablaDaayanCenter.wav";
 			_PatchLocation[(int)InstrumentSound.eTablaDaayanMute] = soundFolder + "Tabla\\TablaDaayanMute.wav";
-			_PatchLocation[(int)InstrumentSound.eKick] = soundFolder + "Trap\\Kick\\Kick.wav";
+			_PatchLocation[(int)InstrumentSound.eBass] = soundFolder + "Trap\\Kick\\Kick.wav";
 			_PatchLocation[(int)InstrumentSound.eSnare] = soundFolder + "Trap\\Snare\\Snare.wav";
-			_PatchLocation[(int)InstrumentSound.eHiHatClosed] = soundFolder + "Trap\\HiHat\\xclosed.wav";
-			_PatchLocation[(int)InstrumentSound.eHiHatOpen] = soundFolder + "Trap\\HiHat\\xopen.wav";
+			_PatchLocation[(int)InstrumentSound.eHiHatClosed2] = soundFolder + "Trap\\HiHat\\xclosed.wav";
+			_PatchLocation[(int)InstrumentSound.eHiHatOpen2] = soundFolder + "Trap\\HiHat\\xopen.wav";
 			_PatchLocation[(int)InstrumentSound.eCowbell] = soundFolder + "Trap\\Cowbell\\cowbell.wav";
 			_PatchLocation[(int)InstrumentSound.eRim] = soundFolder + "Trap\\Rim\\xrim.wav";
 			_PatchLocation[(int)InstrumentSound.eCrossStick] = soundFolder + "Trap\\CrossStick\\CrossStick.wav";
@@ -231,9 +231,9 @@ namespace Caxixi.Sound
 			_PatchLocation[(int)InstrumentSound.eTom2] = soundFolder + "Trap\\Tom\\Tom2.wav";
 			_PatchLocation[(int)InstrumentSound.eTom3] = soundFolder + "Trap\\Tom\\Tom3.wav";
 			_PatchLocation[(int)InstrumentSound.eTom4] = soundFolder + "Trap\\Tom\\Tom4.wav";
-			_PatchLocation[(int)InstrumentSound.eRide] = soundFolder + "Trap\\Cymbal\\CrashCymbal1.wav";
-            _PatchLocation[(int)InstrumentSound.eCrash] = soundFolder + "Trap\\Cymbal\\RideCymbal1.wav";
-			_PatchLocation[(int)InstrumentSound.eMetronomeDown] = soundFolder + "Metronome\\ting.wav";
+			_PatchLocation[(int)InstrumentSound.eCrashCymbal1] = soundFolder + "Trap\\Cymbal\\CrashCymbal1.wav";
+            _PatchLocation[(int)InstrumentSound.eRideCymbal1] = soundFolder + "Trap\\Cymbal\\RideCymbal1.wav";
+			_PatchLocation[(int)InstrumentSound.eTing] = soundFolder + "Metronome\\ting.wav";
             // The tick sound has no InstrumentSound value and is reached only through _NumPatches.
             _PatchLocation[_NumPatches] = soundFolder + "Metronome\\tick.wav";
 

@@ -79,7 +79,7 @@ namespace Caxixi.Sound
         private void OnPulse(PulseType pulseType, float amplitude, ushort numSamples, DateTime time)
         {
 			InstrumentSound inst = GetInstrumentSound(pulseType);
-            if((int)inst != (int)InstrumentSound.eNull)
+            if((int)inst != (int)InstrumentSound.eNone)
             {
 				// Play sound locally if SoundBank isn't initialized to something equivalent.
 				if(_SoundBank != null)

@@ -863,7 +863,7 @@ namespace Caxixi.Studio
 						return false;
 					}
 					int instrumentSound = int.Parse(words[2]);
-					if (instrumentSound > (int)InstrumentSound.eOrchestraHit)
+					if (instrumentSound > (int)InstrumentSound.eRideCymbal1)
 					{
 						return false;
 					}

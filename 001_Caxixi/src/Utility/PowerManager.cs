@@ -69,7 +69,7 @@ namespace Caxixi.Utility
 			int shortestInterval = 1000;
 
 			// Open the power registry key.
-			Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("\\SYSTEM\\CurrentControlSet\\Control\\Power");
+			Microsoft.Win32.RegistryKey registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("SYSTEM\\CurrentControlSet\\Control\\Power");
 			if (registryKey == null)
 			{
 				return shortestInterval * 950;

@@ -1,5 +1,4 @@
 using System;
-using Imaging = OpenNETCF.WindowsCE.Forms.Imaging;
 using System.Drawing;
 using System.Windows.Forms;
 

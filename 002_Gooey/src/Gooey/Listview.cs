@@ -48,8 +48,8 @@ namespace Gooey
             _comboPages.SelectedIndexChanged += new EventHandler(_comboPages_SelectedIndexChanged);
             this.AddChild(_comboPages);
 
-            this.Layout.CenterHorizontal(_comboPages);
-            this.Layout.DockBottom(_comboPages, 0);
+            Layout.CenterHorizontal(_comboPages);
+            Layout.DockBottom(_comboPages, 0);
             _itemsPerPage = _gridLayout.Rows * _gridLayout.Columns;
 
             StringFormat tf = new StringFormat();

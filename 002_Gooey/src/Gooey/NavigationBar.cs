@@ -16,6 +16,4 @@ namespace Gooey
             _value = value;
         }
     }
-
-    public delegate void PropertyEventHandler(object sender, PropertyEventArgs args);
 }

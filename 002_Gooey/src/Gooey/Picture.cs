@@ -1,5 +1,5 @@
 using System.Drawing;
-using Gooey.Imaging;
+using Imaging;
 
 namespace Gooey
 {

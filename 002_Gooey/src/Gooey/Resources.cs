@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Gooey.Imaging;
+using Imaging;
 
 namespace Gooey
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Gooey.Imaging;
+using Imaging;
 using System.Drawing;
 using System.Windows.Forms;
 using Gooey;

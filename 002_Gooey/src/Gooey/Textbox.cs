@@ -1,6 +1,5 @@
 using System.Drawing;
 using Gooey;
-using Imaging = OpenNETCF.WindowsCE.Forms.Imaging;
 using System.Windows.Forms;
 using System;
 

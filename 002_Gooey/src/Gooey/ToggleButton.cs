@@ -1,6 +1,6 @@
 using System.Drawing;
 using System.Windows.Forms;
-using Gooey.Imaging;
+using Imaging;
 
 namespace Gooey
 {

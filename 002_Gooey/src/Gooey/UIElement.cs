@@ -6,8 +6,6 @@ using System.Windows.Forms;
 
 namespace Gooey
 {
-    public delegate void UiEventHandler(UIElement sender, object args);
-
     /// <summary>
     /// Base for every drawable element. Bounds are relative to the parent, and the Preview mouse
     /// methods turn a parent-relative tap into this element's events in its own local coordinates.

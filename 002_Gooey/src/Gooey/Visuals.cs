@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using Imaging = OpenNETCF.WindowsCE.Forms.Imaging;
 using System.IO;
 using System.Reflection;
 
@@ -130,10 +129,10 @@ namespace Gooey
 
 		static Visuals()
 		{
-			// COM activation of the imaging factory. The static constructor runs before any member
-			// is used, so the IImage loaders find it already set.
-			_imagingFactory = (Imaging.IImagingFactory)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("327ABDA8-072B-11D3-9D7B-0000F81EF32E")));
-			ResourceFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "/Resources/";
+			// Creates the imaging factory. The static constructor runs before any member is used, so
+			// the IImage loaders find it already set.
+			_imagingFactory = new Imaging.ImagingFactory();
+			ResourceFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "/Resources/";
 		}
 
 		/// <summary>

@@ -42,6 +42,21 @@ namespace Imaging
     }
 
     /// <summary>
+    /// Pixel format of an image or locked bitmap, as the imaging factory reports it.
+    /// </summary>
+    public enum PixelFormatID
+    {
+    }
+
+    /// <summary>
+    /// Creates IImage objects from image files; Visuals holds the one it uses.
+    /// </summary>
+    public interface IImagingFactory
+    {
+        uint CreateImageFromFile(string filename, out IImage image);
+    }
+
+    /// <summary>
     /// The values are passed to native code as they are, so they must keep these numbers.
     /// </summary>
     public enum BufferDisposalFlag

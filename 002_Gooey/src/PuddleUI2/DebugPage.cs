@@ -1,6 +1,6 @@
 using System.Drawing;
 using Gooey;
-using Gooey.Imaging;
+using Imaging;
 
 namespace PuddleUI2
 {

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Drawing;
 
 using Gooey;
+using Stock = Gooey.Stock;
 
 using System.Xml;
 
@@ -91,7 +92,7 @@ namespace PuddleUI2
             try
             {
                 //Get the help-page folder
-                string filename = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase) + "/Resources/help/help.xml";
+                string filename = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "/Resources/help/help.xml";
 
                 //Check all Screen tags for their name. If one is the same as page's name,
                 //grab the attribute of number of pages for that page's tut

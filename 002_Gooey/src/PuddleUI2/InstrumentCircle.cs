@@ -43,29 +43,29 @@ namespace PuddleUI2
                 // The array is indexed by casting PulseType, so these five enum values must fall
                 // in 0..4. Each Skins[skinName] lookup throws if the skin was never registered.
                 _instrumentPods = new Button[5]; // North, South, East, West, and center
-                _instrumentPods[(int)PulseType.NorthPod] = new Button(Resources.Skins[skinName]);
-                _instrumentPods[(int)PulseType.NorthPod].Size = padSize;
-                _instrumentPods[(int)PulseType.NorthPod].Location = new Point(midX, 0);
+                _instrumentPods[(int)PulseType.ePulseTop] = new Button(Resources.Skins[skinName]);
+                _instrumentPods[(int)PulseType.ePulseTop].Size = padSize;
+                _instrumentPods[(int)PulseType.ePulseTop].Location = new Point(midX, 0);
                 // Tag holds the PulseType so the shared handlers can tell which pad fired. The
                 // handlers cast it back, so it must stay a PulseType.
-                _instrumentPods[(int)PulseType.NorthPod].Tag = PulseType.NorthPod;
-                _instrumentPods[(int)PulseType.SouthPod] = new Button(Resources.Skins[skinName]);
-                _instrumentPods[(int)PulseType.SouthPod].Size = padSize;
+                _instrumentPods[(int)PulseType.ePulseTop].Tag = PulseType.ePulseTop;
+                _instrumentPods[(int)PulseType.ePulseBottom] = new Button(Resources.Skins[skinName]);
+                _instrumentPods[(int)PulseType.ePulseBottom].Size = padSize;
                 // South y = 220 - 60 + 1 = 161. East x is computed the same way.
-                _instrumentPods[(int)PulseType.SouthPod].Location = new Point(midX, Size.Height - padSize.Height + 1);
-                _instrumentPods[(int)PulseType.SouthPod].Tag = PulseType.SouthPod;
-                _instrumentPods[(int)PulseType.WestPod] = new Button(Resources.Skins[skinName]);
-                _instrumentPods[(int)PulseType.WestPod].Size = padSize;
-                _instrumentPods[(int)PulseType.WestPod].Location = new Point(0, midX);
-                _instrumentPods[(int)PulseType.WestPod].Tag = PulseType.WestPod;
-                _instrumentPods[(int)PulseType.EastPod] = new Button(Resources.Skins[skinName]);
-                _instrumentPods[(int)PulseType.EastPod].Size = padSize;
-                _instrumentPods[(int)PulseType.EastPod].Location = new Point(Size.Width - padSize.Width + 1, midX);
-                _instrumentPods[(int)PulseType.EastPod].Tag = PulseType.EastPod;
-                _instrumentPods[(int)PulseType.CenterPod] = new Button(Resources.Skins[skinName]);
-                _instrumentPods[(int)PulseType.CenterPod].Size = padSize;
-                _instrumentPods[(int)PulseType.CenterPod].Location = new Point(midX, midX);
-                _instrumentPods[(int)PulseType.CenterPod].Tag = PulseType.CenterPod;
+                _instrumentPods[(int)PulseType.ePulseBottom].Location = new Point(midX, Size.Height - padSize.Height + 1);
+                _instrumentPods[(int)PulseType.ePulseBottom].Tag = PulseType.ePulseBottom;
+                _instrumentPods[(int)PulseType.ePulseLeft] = new Button(Resources.Skins[skinName]);
+                _instrumentPods[(int)PulseType.ePulseLeft].Size = padSize;
+                _instrumentPods[(int)PulseType.ePulseLeft].Location = new Point(0, midX);
+                _instrumentPods[(int)PulseType.ePulseLeft].Tag = PulseType.ePulseLeft;
+                _instrumentPods[(int)PulseType.ePulseRight] = new Button(Resources.Skins[skinName]);
+                _instrumentPods[(int)PulseType.ePulseRight].Size = padSize;
+                _instrumentPods[(int)PulseType.ePulseRight].Location = new Point(Size.Width - padSize.Width + 1, midX);
+                _instrumentPods[(int)PulseType.ePulseRight].Tag = PulseType.ePulseRight;
+                _instrumentPods[(int)PulseType.ePulseDown] = new Button(Resources.Skins[skinName]);
+                _instrumentPods[(int)PulseType.ePulseDown].Size = padSize;
+                _instrumentPods[(int)PulseType.ePulseDown].Location = new Point(midX, midX);
+                _instrumentPods[(int)PulseType.ePulseDown].Tag = PulseType.ePulseDown;
 
                 // All five pads share one pair of handlers and are told apart only by their Tag.
                 foreach (Button pod in _instrumentPods)
@@ -76,7 +76,7 @@ namespace PuddleUI2
                     pod.MouseDown += new MouseEventHandler(pod_MouseDown);
                 }
                 _translateAnim = new TranslateAnimation();
-                _translateAnim.TargetElement = _instrumentPods[(int)PulseType.SouthPod];
+                _translateAnim.TargetElement = _instrumentPods[(int)PulseType.ePulseBottom];
                 _translateAnim.Duration = 250;
                 // Moves the south pad 100 down. The sign is flipped after each run, see the
                 // completion handler.

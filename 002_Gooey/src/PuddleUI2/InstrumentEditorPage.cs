@@ -1,8 +1,7 @@
 using System;
 using Caxixi;
 using Gooey;
-using CaxixiCore;
-using Imaging = OpenNETCF.WindowsCE.Forms.Imaging;
+using static PuddleUI2.CaxixiCore;
 
 namespace PuddleUI2
 {

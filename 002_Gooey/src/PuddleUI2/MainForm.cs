@@ -6,6 +6,7 @@ using System.IO;
 using Gooey;
 using Caxixi;
 using Microsoft.WindowsCE.Forms;
+using ScreenOrientation = Microsoft.WindowsCE.Forms.ScreenOrientation;
 using Microsoft.Win32;
 
 namespace PuddleUI2

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using Gooey;
+using Stock = Gooey.Stock;
 using Label = Gooey.Label;
 using Button = Gooey.Button;
 

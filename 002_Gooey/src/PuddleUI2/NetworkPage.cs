@@ -1,6 +1,7 @@
 using Gooey;
 using System.Windows.Forms;
 using System.Drawing;
+using Button = Gooey.Button;
 
 namespace PuddleUI2
 {

@@ -166,22 +166,22 @@ namespace PuddleUI2
             PulseType InstrumentType = (PulseType)_instrSelectionPage.Tag;
             switch (InstrumentType)
             {
-                case PulseType.CenterBottom:
+                case PulseType.ePulseBottom:
                     _instrSelectionPage.Text = "Sound Selection - Bottom";
                     break;
-                case PulseType.CenterTop:
+                case PulseType.ePulseTop:
                     _instrSelectionPage.Text = "Sound Selection - Top";
                     break;
-                case PulseType.CenterLeft:
+                case PulseType.ePulseLeft:
                     _instrSelectionPage.Text = "Sound Selection - Left";
                     break;
-                case PulseType.CenterRight:
+                case PulseType.ePulseRight:
                     _instrSelectionPage.Text = "Sound Selection - Right";
                     break;
-                case PulseType.CenterDown:
+                case PulseType.ePulseDown:
                     _instrSelectionPage.Text = "Sound Selection - Down";
                     break;
-                case PulseType.CenterUp:
+                case PulseType.ePulseUp:
                     _instrSelectionPage.Text = "Sound Selection - Up";
                     break;
             }
@@ -198,27 +198,27 @@ namespace PuddleUI2
             CaxixiCore.Engine.PlayInstrumentSound(index);
             switch (InstrumentType)
             {
-                case PulseType.CenterBottom:
+                case PulseType.ePulseBottom:
                     {
                         CaxixiCore.Engine.SetInstrumentBottom(index);
                         break;
                     }
-                case PulseType.CenterTop:
+                case PulseType.ePulseTop:
                     {
                         CaxixiCore.Engine.SetInstrumentTop(index);
                         break;
                     }
-                case PulseType.CenterLeft:
+                case PulseType.ePulseLeft:
                     {
                         CaxixiCore.Engine.SetInstrumentLeft(index);
                         break;
                     }
-                case PulseType.CenterRight:
+                case PulseType.ePulseRight:
                     {
                         CaxixiCore.Engine.SetInstrumentRight(index);
                         break;
                     }
-                case PulseType.CenterDown:
+                case PulseType.ePulseDown:
                     {
                         CaxixiCore.Engine.SetInstrumentDown(index);
                         break;
@@ -237,7 +237,7 @@ namespace PuddleUI2
             // Tag holds a zero-based track, so Tag 0 shows as "Track 1".
             _trackInstrSelectionPage.Text = String.Format("Instrument Sound - Track {0}", head + 1);
             // A ref argument must be assigned before the call.
-            InstrumentSound instr = InstrumentSound.Bounce;
+            InstrumentSound instr = InstrumentSound.eNone;
             CaxixiCore.Engine.ComposerGetTrackInstrumentSound(head, ref instr);
             _trackInstrSelectionPage.ListView.SelectedIndex = (int)instr;
         }

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using Gooey;
 using System.Windows.Forms;
-using CaxixiCore;
+using static PuddleUI2.CaxixiCore;
 using Caxixi;
-using Caxixi.Motion;
+using PulseType = Caxixi.Motion.PulseType;
 
 namespace PuddleUI2
 {
@@ -61,12 +61,12 @@ namespace PuddleUI2
         // Set the currnet sounds to this preset
         Instrument inst = new Instrument();
         inst.Name = text;
-        inst.InstrumentBottomSound = (InstrumentSound)Engine.GetInstrument(PulseType.Bottom);
-        inst.InstrumentTopSound = (InstrumentSound)Engine.GetInstrument(PulseType.Top);
-        inst.InstrumentLeftSound = (InstrumentSound)Engine.GetInstrument(PulseType.Left);
-        inst.InstrumentRightSound = (InstrumentSound)Engine.GetInstrument(PulseType.Right);
-        inst.InstrumentUpSound = (InstrumentSound)Engine.GetInstrument(PulseType.Up);
-        inst.InstrumentDownSound = (InstrumentSound)Engine.GetInstrument(PulseType.Down);
+        inst.InstrumentBottomSound = (InstrumentSound)Engine.GetInstrument(PulseType.ePulseBottom);
+        inst.InstrumentTopSound = (InstrumentSound)Engine.GetInstrument(PulseType.ePulseTop);
+        inst.InstrumentLeftSound = (InstrumentSound)Engine.GetInstrument(PulseType.ePulseLeft);
+        inst.InstrumentRightSound = (InstrumentSound)Engine.GetInstrument(PulseType.ePulseRight);
+        inst.InstrumentUpSound = (InstrumentSound)Engine.GetInstrument(PulseType.ePulseUp);
+        inst.InstrumentDownSound = (InstrumentSound)Engine.GetInstrument(PulseType.ePulseDown);
 
         Engine.SetCustomInstrument(ListView.SelectedIndex, inst);
         ListView.SetItemText(ListView.SelectedIndex, inst.Name);

@@ -1,5 +1,6 @@
 using System;
 using Gooey;
+using Stock = Gooey.Stock;
 using Caxixi;
 using System.Drawing;
 

@@ -67,13 +67,13 @@ namespace PuddleUI2
         {        	
     		switch (state)
 			{
-				case RecorderState.PLAY:
+				case RecorderState.ePlaying:
                     imgComposerStatus = Resources.Images["icon_play_on.png"];
 					break;
-				case RecorderState.RECORD:
+				case RecorderState.eRecording:
                     imgRecordStatus = Resources.Images["icon_recording_on.png"];             
 					break;
-				case RecorderState.STOP:
+				case RecorderState.eStopped:
                     imgRecordStatus = Resources.Images["icon_recording_off.png"];
                     imgComposerStatus = Resources.Images["icon_play_off.png"];
 					break;

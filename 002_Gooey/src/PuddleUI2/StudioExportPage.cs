@@ -2,7 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.IO;
 using Gooey;
-using Gooey.Imaging;
+using Imaging;
 using Caxixi;
 using Caxixi.Utility;
 

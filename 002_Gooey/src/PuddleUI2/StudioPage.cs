@@ -3,6 +3,8 @@ using Gooey;
 using System.Windows.Forms;
 using Caxixi;
 using System.Drawing;
+using Button = Gooey.Button;
+using ComboBox = Gooey.ComboBox;
 
 namespace PuddleUI2
 {
