@@ -25,6 +25,8 @@ namespace PuddleUI2.Tests
         public App(bool keepSavedState = false)
         {
             if (!keepSavedState) File.Delete(Folder + "caxcfg.cfg");
+            Environment.SetEnvironmentVariable("SOUND_DEVICE_FILE", Played);
+            File.Delete(Played);
             Form = new MainForm();
             Form.Show();
             Pump(100);
@@ -71,6 +73,46 @@ namespace PuddleUI2.Tests
             typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(Form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
         }
+
+        /// <summary>The file the sound device stand-in writes what is played to.</summary>
+        static string Played { get { return Path.Combine(Path.GetDirectoryName(typeof(App).Assembly.Location), "played.raw"); } }
+
+        /// <summary>
+        /// Writes a patch of 50 ms holding one sample value, 16-bit stereo 44.1 kHz, where SoundBank
+        /// reads the sound's file; the program reads its patches when it starts.
+        /// </summary>
+        public static void WritePatch(Caxixi.InstrumentSound sound, short value)
+        {
+            string path = new Caxixi.Sound.SoundBank().GetPatchLocation(sound).Replace('\\', '/');
+            int size = 8820;
+            using (BinaryWriter w = new BinaryWriter(File.Open(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite)))
+            {
+                w.Write(System.Text.Encoding.ASCII.GetBytes("RIFF")); w.Write(36 + size);
+                w.Write(System.Text.Encoding.ASCII.GetBytes("WAVEfmt ")); w.Write(16);
+                w.Write((short)1); w.Write((short)2); w.Write(44100); w.Write(176400); w.Write((short)4); w.Write((short)16);
+                w.Write(System.Text.Encoding.ASCII.GetBytes("data")); w.Write(size);
+                for (int i = 0; i < size / 2; i++) w.Write(value);
+            }
+        }
+
+        /// <summary>
+        /// How often SoundBank has played the direction, as its ring of players counts (up to 4),
+        /// and the patch its players hold.
+        /// </summary>
+        public static int Hits(Caxixi.Motion.PulseType type)
+        {
+            return Get<int[]>(Part<Caxixi.Sound.SoundBank>("_SoundBank"), "_BufferIndex")[(int)type];
+        }
+
+        public static string Patch(Caxixi.Motion.PulseType type)
+        {
+            return Get<System.Media.SoundPlayer[,]>(Part<Caxixi.Sound.SoundBank>("_SoundBank"), "_TonePlayer")[(int)type, 0].SoundLocation;
+        }
+
+        public static Caxixi.CaxixiFacade Engine { get { return CaxixiCore.Engine; } }
+
+        /// <summary>A private part of the engine, such as its sound map.</summary>
+        public static T Part<T>(string field) { return Get<T>(CaxixiCore.Engine, field); }
 
         public static RootFrame Root { get { return (RootFrame)Visuals.Root; } }
 

@@ -71,12 +71,31 @@ namespace Gooey
       _playingAnimations.Add(animation);
     }
 
+    /// <summary>
+    /// Starts the main loop timer if it is idle, so the animation receives ticks from now on.
+    /// </summary>
     public static void PlayAnimation(Animation animation)
     {
+      animation.AnimationComplete -= _animationCompleteHandler;
+      animation.AnimationComplete += _animationCompleteHandler;
+      if (!MainLoopTimer.Enabled)
+      {
+        _prevTick = Environment.TickCount;
+        MainLoopTimer.Enabled = true;
+      }
     }
 
+    /// <summary>
+    /// The main loop stops once no animation is running.
+    /// </summary>
     private static void anim_AnimationComplete(Animation animation, UIElement target)
     {
+      foreach (Animation anim in _playingAnimations)
+      {
+        if (anim.Running)
+          return;
+      }
+      MainLoopTimer.Enabled = false;
     }
 
     private static void _mainLoopTimer_Tick(object sender, EventArgs e)
@@ -153,6 +172,10 @@ namespace Gooey
       _playingAnimations = new List<Animation>();
 
       _animationCompleteHandler = new AnimationEventHandler(anim_AnimationComplete);
+
+      MainLoopTimer = new Timer();
+      MainLoopTimer.Interval = 20;
+      MainLoopTimer.Tick += new EventHandler(_mainLoopTimer_Tick);
 		}
 
 		/// <summary>

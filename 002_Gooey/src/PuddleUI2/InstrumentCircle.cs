@@ -91,6 +91,9 @@ namespace PuddleUI2
                 // Flipping the sign makes runs alternate: +100, then -100, then +100, so the pad
                 // returns to where it started.
                 _translateAnim.Translation = new Point(0, -_translateAnim.Translation.Y);
+                // The run back starts as soon as the run out ends.
+                if (_translateAnim.Translation.Y < 0)
+                    _translateAnim.Begin();
             }
             void pod_Clicked(object sender, EventArgs e)
             {
@@ -119,9 +122,15 @@ namespace PuddleUI2
                 base.Render();
             }
 
+            /// <summary>
+            /// Moves the pod out and back. A shake still running finishes first.
+            /// </summary>
             public void Shake(PulseType pulseType)
             {
-
+                if (_translateAnim.Running)
+                    return;
+                _translateAnim.TargetElement = _instrumentPods[(int)pulseType];
+                _translateAnim.Begin();
             }
     }
 }

@@ -237,12 +237,12 @@ namespace PuddleUI2
 
         /// <summary>
         /// Example: threshold 1.1 gives 10 - (0.6 * 10) = 4, which is index 4 (step 5). The cast
-        /// truncates.
+        /// truncates, after rounding off the floating-point error of the subtraction.
         /// </summary>
         private int ThresholdToValue(double iThreshold)
         {
             double delta = iThreshold - _Floor;
-            return (int)(_MaxValue - (delta * _MaxValue));
+            return (int)Math.Round(_MaxValue - (delta * _MaxValue), 6);
         }
 
         private double ValueToThreshold(int iValue)
