@@ -95,6 +95,17 @@ namespace PuddleUI2.Tests
             }
         }
 
+        /// <summary>Whether the sound device stand-in has played a run of the given sample value.</summary>
+        public static bool HasPlayed(short value)
+        {
+            if (!File.Exists(Played)) return false;
+            byte[] data = File.ReadAllBytes(Played);
+            int run = 0;
+            for (int i = 0; i + 1 < data.Length && run < 100; i += 2)
+                run = BitConverter.ToInt16(data, i) == value ? run + 1 : 0;
+            return run >= 100;
+        }
+
         /// <summary>
         /// How often SoundBank has played the direction, as its ring of players counts (up to 4),
         /// and the patch its players hold.
@@ -109,10 +120,49 @@ namespace PuddleUI2.Tests
             return Get<System.Media.SoundPlayer[,]>(Part<Caxixi.Sound.SoundBank>("_SoundBank"), "_TonePlayer")[(int)type, 0].SoundLocation;
         }
 
+        /// <summary>The 16-bit sample of the left channel at a time, in ms, of a WAV file the program wrote.</summary>
+        public static short SampleAt(string wavFile, double milliseconds)
+        {
+            byte[] data = File.ReadAllBytes(wavFile.Replace('\\', '/'));
+            return BitConverter.ToInt16(data, 44 + 4 * ((int)(milliseconds * 44.1) + 10));
+        }
+
+        /// <summary>The time, in ms, of the first sample that is not silent.</summary>
+        public static double FirstSound(string wavFile)
+        {
+            byte[] data = File.ReadAllBytes(wavFile.Replace('\\', '/'));
+            for (int i = 44; i + 1 < data.Length; i += 2)
+                if (BitConverter.ToInt16(data, i) != 0) return (i - 44) / 4 / 44.1;
+            return -1;
+        }
+
         public static Caxixi.CaxixiFacade Engine { get { return CaxixiCore.Engine; } }
 
         /// <summary>A private part of the engine, such as its sound map.</summary>
         public static T Part<T>(string field) { return Get<T>(CaxixiCore.Engine, field); }
+
+        public void Navigate(string button)
+        {
+            Tap(Get<ToggleButton>(Get<NavigationBar>(Root, "_navigationBar"), button));
+        }
+
+        /// <summary>Types on the on-screen keyboard: letters, '\b' for Back, '\n' for Save, '\x1b' for Cancel.</summary>
+        public void Type(string text)
+        {
+            ToggleButton[] keys = Get<ToggleButton[]>(Get<Keyboard>(Get<TextInputDialog>(Root, "_keyboard"), "_keyBoard"), "_keys");
+            foreach (char c in text)
+            {
+                Keys key = c == '\b' ? Keys.Back : c == '\n' ? Keys.Enter : c == '\x1b' ? Keys.Cancel : (Keys)char.ToUpper(c);
+                Tap(Array.Find(keys, k => (Keys)k.Tag == key));
+            }
+        }
+
+        /// <summary>Raises the form's Deactivate or Activated event, as the window system does.</summary>
+        public void Activate(bool active)
+        {
+            typeof(Form).GetMethod(active ? "OnActivated" : "OnDeactivate", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(Form, new object[] { EventArgs.Empty });
+        }
 
         public static RootFrame Root { get { return (RootFrame)Visuals.Root; } }
 

@@ -31,6 +31,7 @@ namespace PuddleUI2.Tests
         [Fact]
         public void TouchingAPodPlaysItsSoundAndADirectionWithoutOnePlaysNothing()
         {
+            App.WritePatch(InstrumentSound.eCaxixi, 1111);
             using (App app = new App())
             {
                 var heard = SoundPulses();
@@ -41,6 +42,7 @@ namespace PuddleUI2.Tests
                 Assert.Equal(InstrumentSound.eCaxixi, Assert.Single(heard));
                 Assert.Equal(1, App.Hits(PulseType.ePulseBottom));
                 Assert.EndsWith("caxixi.wav", App.Patch(PulseType.ePulseBottom));
+                Assert.True(App.PumpUntil(() => App.HasPlayed(1111)));
             }
         }
 
@@ -115,6 +117,7 @@ namespace PuddleUI2.Tests
         [Fact]
         public void APodOfTheEditorChoosesItsSoundAndRandomAssignsSounds()
         {
+            App.WritePatch(InstrumentSound.eTriangle, 3333);
             using (App app = new App())
             {
                 app.Tap(App.Get<ToggleButton>(App.Get<NavigationBar>(App.Root, "_navigationBar"), "_btnInstr"));
@@ -130,6 +133,7 @@ namespace PuddleUI2.Tests
                 var grid = App.Get<GridLayout>(selection.ListView, "_gridLayout");
                 app.Tap(grid.GetCell(0, 1));
                 Assert.Equal((int)InstrumentSound.eTriangle, App.Engine.GetInstrument(PulseType.ePulseTop));
+                Assert.True(App.PumpUntil(() => App.HasPlayed(3333)));
                 app.Tap(App.Get<Button>(selection, "_btnDone"));
 
                 app.Tap(pods.Buttons[(int)PulseType.ePulseRight]);

@@ -35,7 +35,12 @@ namespace Caxixi.Studio
                 int offsetMs = (browserTickMs >= _Offset) ? 
                     browserTickMs - _Offset : 1000 - (_Offset - browserTickMs);
                 DateTime now = System.DateTime.Now;
-                return new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, offsetMs);
+                DateTime time = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, offsetMs);
+                // Near a second boundary the two clocks can disagree on the second; the one nearest
+                // the system clock is taken, so the time never steps back by a second.
+                if ((time - now).TotalMilliseconds > 500) time = time.AddSeconds(-1);
+                else if ((now - time).TotalMilliseconds > 500) time = time.AddSeconds(1);
+                return time;
             }
         }
 

@@ -57,9 +57,9 @@ namespace PuddleUI2
             for (int i = 0; i < _fullPathFiles.Length; ++i)
             {
                 string file = _fullPathFiles[i];
-                // The name is the text after the last backslash, cut at its first dot.
+                // The name is the text after the last backslash or slash, cut at its first dot.
                 // "\Songs\my.song.tml" lists as "my".
-                string[] fileStrings = file.Split('\\');
+                string[] fileStrings = file.Split('\\', '/');
                 string name = fileStrings[fileStrings.Length-1];
                 string[] temp = name.Split('.');
                 _relPathFiles.Add(new ListItem(temp[0], "icons/icon_studio_file.png"));

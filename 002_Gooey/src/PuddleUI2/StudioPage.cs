@@ -697,6 +697,9 @@ namespace PuddleUI2
 
                     if (CaxixiCore.Engine.RecorderPauseEnabledFlag)
                     {
+                        // With pausing enabled the record button stays usable, to pause and
+                        // resume the take.
+                        _btnRecord.Enabled = true;
                     }
                 }
                 else
