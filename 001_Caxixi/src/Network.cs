@@ -388,16 +388,16 @@ namespace Caxixi
             {
                 networkPulses[networkPulseIndex] = new NetworkPulse();
                 networkPulses[networkPulseIndex]._PlayerID = Marshal.ReadByte(pulses);
-                pulses = new IntPtr(pulses.ToInt32() + 1);
+                pulses = new IntPtr(pulses.ToInt64() + 1);
                 networkPulses[networkPulseIndex]._Instrument = Marshal.ReadByte(pulses);
-                pulses = new IntPtr(pulses.ToInt32() + 1);
+                pulses = new IntPtr(pulses.ToInt64() + 1);
                 networkPulses[networkPulseIndex]._Amplitude = (float)Marshal.PtrToStructure(pulses, (typeof(float)));
-                pulses = new IntPtr(pulses.ToInt32() + 4);
+                pulses = new IntPtr(pulses.ToInt64() + 4);
                 networkPulses[networkPulseIndex]._Period = (UInt16)Marshal.PtrToStructure(pulses, (typeof(UInt16)));
-                pulses = new IntPtr(pulses.ToInt32() + 2);
+                pulses = new IntPtr(pulses.ToInt64() + 2);
                 // These 2 trailing bytes are skipped so the next record starts on its 10-byte
                 // boundary.
-                pulses = new IntPtr(pulses.ToInt32() + 2);
+                pulses = new IntPtr(pulses.ToInt64() + 2);
 
             }
 
@@ -434,16 +434,16 @@ namespace Caxixi
             {
                 networkMeasures[measureIndex] = new NetworkMeasure();
                 networkMeasures[measureIndex].playerID = Marshal.ReadByte(pMeasures);
-                pMeasures = new IntPtr(pMeasures.ToInt32() + 1);
+                pMeasures = new IntPtr(pMeasures.ToInt64() + 1);
                 // This skip makes the 64-bit measure field start 8 bytes into the record.
-                pMeasures = new IntPtr(pMeasures.ToInt32() + 7);
+                pMeasures = new IntPtr(pMeasures.ToInt64() + 7);
                 networkMeasures[measureIndex].measure = (UInt64)Marshal.ReadInt64(pMeasures);
-                pMeasures = new IntPtr(pMeasures.ToInt32() + 8);
+                pMeasures = new IntPtr(pMeasures.ToInt64() + 8);
                 networkMeasures[measureIndex].measureCount = (ushort)Marshal.ReadInt16(pMeasures);
-                pMeasures = new IntPtr(pMeasures.ToInt32() + 2);
+                pMeasures = new IntPtr(pMeasures.ToInt64() + 2);
                 networkMeasures[measureIndex].numPulses = Marshal.ReadByte(pMeasures);
-                pMeasures = new IntPtr(pMeasures.ToInt32() + 1);
-                pMeasures = new IntPtr(pMeasures.ToInt32() + 5);
+                pMeasures = new IntPtr(pMeasures.ToInt64() + 1);
+                pMeasures = new IntPtr(pMeasures.ToInt64() + 5);
             }
 
             // All pulses arrive in one flat array shared by every measure in order. A measure
@@ -467,15 +467,15 @@ namespace Caxixi
                 {
                     networkMeasures[measureIndex].pulses[measurePulseIndex] = new NetworkPulse();
                     networkMeasures[measureIndex].pulses[measurePulseIndex]._PlayerID = Marshal.ReadByte(pPulses);
-                    pPulses = new IntPtr(pPulses.ToInt32() + 1);
+                    pPulses = new IntPtr(pPulses.ToInt64() + 1);
                     networkMeasures[measureIndex].pulses[measurePulseIndex]._Instrument = Marshal.ReadByte(pPulses);
-                    pPulses = new IntPtr(pPulses.ToInt32() + 1);
-                    pPulses = new IntPtr(pPulses.ToInt32() + 2);
+                    pPulses = new IntPtr(pPulses.ToInt64() + 1);
+                    pPulses = new IntPtr(pPulses.ToInt64() + 2);
                     networkMeasures[measureIndex].pulses[measurePulseIndex]._Amplitude = (float)Marshal.PtrToStructure(pPulses, (typeof(float)));
-                    pPulses = new IntPtr(pPulses.ToInt32() + 4);
+                    pPulses = new IntPtr(pPulses.ToInt64() + 4);
                     networkMeasures[measureIndex].pulses[measurePulseIndex]._Period = (UInt16)Marshal.PtrToStructure(pPulses, (typeof(UInt16)));
-                    pPulses = new IntPtr(pPulses.ToInt32() + 2);
-                    pPulses = new IntPtr(pPulses.ToInt32() + 2);
+                    pPulses = new IntPtr(pPulses.ToInt64() + 2);
+                    pPulses = new IntPtr(pPulses.ToInt64() + 2);
                 }
             }
 
@@ -510,14 +510,14 @@ namespace Caxixi
             {
                 groupBroadcasts[groupBroadcastsIndex] = new GroupBroadcast();
                 groupBroadcasts[groupBroadcastsIndex]._NewPlayerID = Marshal.ReadByte(pGroupBroadcasts);
-                pGroupBroadcasts = new IntPtr(pGroupBroadcasts.ToInt32() + 1);
+                pGroupBroadcasts = new IntPtr(pGroupBroadcasts.ToInt64() + 1);
                 groupBroadcasts[groupBroadcastsIndex]._NumPlayers = Marshal.ReadByte(pGroupBroadcasts);
-                pGroupBroadcasts = new IntPtr(pGroupBroadcasts.ToInt32() + 1);
+                pGroupBroadcasts = new IntPtr(pGroupBroadcasts.ToInt64() + 1);
                 groupBroadcasts[groupBroadcastsIndex]._Action = Marshal.ReadByte(pGroupBroadcasts);
-                pGroupBroadcasts = new IntPtr(pGroupBroadcasts.ToInt32() + 1);
-                pGroupBroadcasts = new IntPtr(pGroupBroadcasts.ToInt32() + 1);
+                pGroupBroadcasts = new IntPtr(pGroupBroadcasts.ToInt64() + 1);
+                pGroupBroadcasts = new IntPtr(pGroupBroadcasts.ToInt64() + 1);
                 groupBroadcasts[groupBroadcastsIndex]._GroupName = Marshal.PtrToStringUni(pGroupBroadcasts);
-                pGroupBroadcasts = new IntPtr(pGroupBroadcasts.ToInt32() + 32);
+                pGroupBroadcasts = new IntPtr(pGroupBroadcasts.ToInt64() + 32);
             }
         }
 
@@ -533,10 +533,10 @@ namespace Caxixi
             {
                 memberBroadcasts[memberBroadcastsIndex] = new MemberBroadcast();
                 memberBroadcasts[memberBroadcastsIndex]._NumIDs = Marshal.ReadByte(pMemberBroadcasts);
-                pMemberBroadcasts = new IntPtr(pMemberBroadcasts.ToInt32() + 1);
-                pMemberBroadcasts = new IntPtr(pMemberBroadcasts.ToInt32() + 3);
+                pMemberBroadcasts = new IntPtr(pMemberBroadcasts.ToInt64() + 1);
+                pMemberBroadcasts = new IntPtr(pMemberBroadcasts.ToInt64() + 3);
                 memberBroadcasts[memberBroadcastsIndex]._GroupName = Marshal.PtrToStringUni(pMemberBroadcasts);
-                pMemberBroadcasts = new IntPtr(pMemberBroadcasts.ToInt32() + 32);
+                pMemberBroadcasts = new IntPtr(pMemberBroadcasts.ToInt64() + 32);
             }
 
             // Member IDs come from one flat byte array shared across records in order, and each
@@ -554,7 +554,7 @@ namespace Caxixi
                 for (int IDsIndex = 0; IDsIndex < memberBroadcasts[memberBroadcastsIndex]._NumIDs; IDsIndex++)
                 {
                     memberBroadcasts[memberBroadcastsIndex]._MemberIDs[IDsIndex] = Marshal.ReadByte(pIDs);
-                    pIDs = new IntPtr(pIDs.ToInt32() + 1);
+                    pIDs = new IntPtr(pIDs.ToInt64() + 1);
                 }
             }
         }

@@ -79,6 +79,7 @@ namespace Caxixi.Sound
 			{
 				return;
 			}
+			_SoundBank.Play((InstrumentSound)iInstrument);
 		}
 
 		private void OnSequencerPulse(int iInstrument, float amplitude, ushort numSamples)
@@ -87,7 +88,7 @@ namespace Caxixi.Sound
 			{
 				return;
 			}
-
+			_SoundBank.Play((InstrumentSound)iInstrument);
 		}
 
 
