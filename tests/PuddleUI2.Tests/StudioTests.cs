@@ -33,9 +33,11 @@ namespace PuddleUI2.Tests
         [Fact]
         public void ATrackButtonOpensSoundMuteAndClearAndTheBarsTempoAndBeatsChangeTheComposition()
         {
+            App.WritePatch(InstrumentSound.eMaracas, 0x700);
             using (App app = new App())
             {
                 app.Navigate("_btnStudio");
+                object icon = App.Get<object>(Control<Button[]>("_trackButtons")[2], "_imgIcon");
                 app.Tap(Control<Button[]>("_trackButtons")[2]);
                 Assert.True(Control<GridLayout>("_trackControlGridLayout").Visible);
                 app.Tap(Control<Button[]>("_trackControlButtons")[0]);
@@ -45,8 +47,10 @@ namespace PuddleUI2.Tests
                 InstrumentSound sound = InstrumentSound.eNone;
                 App.Engine.ComposerGetTrackInstrumentSound(2, ref sound);
                 Assert.Equal(InstrumentSound.eMaracas, sound);
+                Assert.True(App.PumpUntil(() => App.HasPlayed(0x700)));
                 app.Tap(App.Get<Button>(selection, "_btnDone"));
                 Assert.Equal("Studio", App.PageName);
+                Assert.NotSame(icon, App.Get<object>(Control<Button[]>("_trackButtons")[2], "_imgIcon"));
 
                 TapTick(app, 2, 3);
                 int beat = 0;
@@ -182,17 +186,20 @@ namespace PuddleUI2.Tests
         }
 
         [Fact]
-        public void WithPauseSetRecordPausesAndResumesTheTakeAndAutoTrimCutsItToWholeMeasures()
+        public void WithPauseAndCountInSetRecordCountsInPausesAndResumesAndAutoTrimCutsToWholeMeasures()
         {
             using (App app = new App())
             {
                 app.Tap(App.Get<Button>(App.Get<Canvas>(App.Root, "_statusBar"), "_btnExit"));
             }
             SetConfig("PauseFlag", "True");
+            SetConfig("CountInFlag", "True");
             using (App app = new App(keepSavedState: true))
             {
                 app.Navigate("_btnStudio");
+                System.DateTime pressed = System.DateTime.Now;
                 app.Tap(Control<ToggleButton>("_btnRecord"));
+                Assert.InRange((System.DateTime.Now - pressed).TotalSeconds, 1.0, 3.0);
                 App.Pump(500);
                 Pod(app, PulseType.ePulseBottom);
                 app.Tap(Control<ToggleButton>("_btnRecord"));

@@ -28,7 +28,7 @@ namespace Caxixi.Sound
 		}
 
         /// <summary>
-        /// Reloads all players of one direction; an eNull sound leaves that direction's current
+        /// Reloads all players of one direction; an eNone sound leaves that direction's current
         /// patch loaded.
         /// </summary>
         public bool LoadInstrument(Caxixi.Motion.PulseType iType, InstrumentSound iSound)

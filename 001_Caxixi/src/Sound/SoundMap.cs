@@ -74,7 +74,7 @@ namespace Caxixi.Sound
 
         /// <summary>
         /// Plays locally and raises FireSoundPulse only when the direction is mapped to a sound
-        /// other than eNull.
+        /// other than eNone.
         /// </summary>
         private void OnPulse(PulseType pulseType, float amplitude, ushort numSamples, DateTime time)
         {
