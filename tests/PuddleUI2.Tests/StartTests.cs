@@ -11,6 +11,13 @@ namespace PuddleUI2.Tests
 
         static T On<T>(string page, string field) { return App.Get<T>(App.Page<Page>(page), field); }
 
+        /// <summary>Taps a button of the page shown and checks the page it opens.</summary>
+        static void Open(App app, string field, string page)
+        {
+            app.Tap(On<UIElement>(App.PageName, field));
+            Assert.Equal(page, App.PageName);
+        }
+
         /// <summary>Taps the status bar's ? button, checks the help page that opens, and closes it.</summary>
         static void Help(App app, string helpPage)
         {
@@ -18,8 +25,8 @@ namespace PuddleUI2.Tests
             var statusBar = App.Get<Canvas>(App.Root, "_statusBar");
             app.Tap(App.Get<Button>(statusBar, "_btnHelp"));
             Assert.Equal(helpPage, App.PageName);
-            app.Tap(On<Button>(helpPage, "_done"));
-            Assert.Equal(origin, App.PageName);
+            Assert.NotNull(On<ComboBox>(helpPage, "_comboPageNav"));
+            Open(app, "_done", origin);
         }
 
         [Fact]
@@ -34,27 +41,22 @@ namespace PuddleUI2.Tests
                 app.Tap(App.Get<ToggleButton>(nav, "_btnInstr"));
                 Assert.Equal("InstrumentEditor", App.PageName);
                 Help(app, "InstrumentEditorHelp");
-                app.Tap(On<Button>("InstrumentEditor", "_btnLoadPreset"));
-                Assert.Equal("LoadPreset", App.PageName);
+                Open(app, "_btnLoadPreset", "LoadPreset");
                 Help(app, "LoadPresetHelp");
-                app.Tap(On<Button>("LoadPreset", "_btnDone"));
-                Assert.Equal("InstrumentEditor", App.PageName);
-                app.Tap(On<Button>("InstrumentEditor", "_btnSavePreset"));
-                Assert.Equal("SavePreset", App.PageName);
+                Open(app, "_btnDone", "InstrumentEditor");
+                Open(app, "_btnSavePreset", "SavePreset");
                 Help(app, "SavePresetHelp");
                 var saveList = App.Page<SavePresetPage>("SavePreset").ListView;
                 app.Tap(App.Get<GridLayout>(saveList, "_gridLayout").GetCell(0, 0));
                 Assert.True(InputPane.Visible);
                 app.Tap(App.Get<ToggleButton[]>(App.Get<Keyboard>(App.Get<TextInputDialog>(App.Root, "_keyboard"), "_keyBoard"), "_keys")[28]);
                 Assert.False(InputPane.Visible);
-                app.Tap(On<Button>("SavePreset", "_btnDone"));
-                Assert.Equal("InstrumentEditor", App.PageName);
+                Open(app, "_btnDone", "InstrumentEditor");
                 var circle = On<InstrumentCircle>("InstrumentEditor", "_uiInstrCircle");
                 app.Tap(circle.Buttons[(int)PulseType.ePulseLeft]);
                 Assert.Equal("InstrumentSoundSelection", App.PageName);
                 Help(app, "InstrumentSoundSelectionHelp");
-                app.Tap(On<Button>("InstrumentSoundSelection", "_btnDone"));
-                Assert.Equal("InstrumentEditor", App.PageName);
+                Open(app, "_btnDone", "InstrumentEditor");
 
                 app.Tap(App.Get<ToggleButton>(nav, "_btnStudio"));
                 Assert.Equal("Studio", App.PageName);
@@ -63,15 +65,11 @@ namespace PuddleUI2.Tests
                 app.Tap(On<Button[]>("Studio", "_trackControlButtons")[0]);
                 Assert.Equal("TrackInstrumentSoundSelection", App.PageName);
                 Help(app, "InstrumentSoundSelectionHelp");
-                app.Tap(On<Button>("TrackInstrumentSoundSelection", "_btnDone"));
-                Assert.Equal("Studio", App.PageName);
-                app.Tap(On<Button>("Studio", "_btnLoad"));
-                Assert.Equal("StudioLoadPage", App.PageName);
+                Open(app, "_btnDone", "Studio");
+                Open(app, "_btnLoad", "StudioLoadPage");
                 Help(app, "StudioHelp");
-                app.Tap(On<Button>("StudioLoadPage", "_btnDone"));
-                Assert.Equal("Studio", App.PageName);
-                app.Tap(On<Button>("Studio", "_btnSave"));
-                Assert.Equal("StudioSavePage", App.PageName);
+                Open(app, "_btnDone", "Studio");
+                Open(app, "_btnSave", "StudioSavePage");
                 Assert.True(InputPane.Visible);
                 app.Tap(App.Get<ToggleButton[]>(App.Get<Keyboard>(App.Get<TextInputDialog>(App.Root, "_keyboard"), "_keyBoard"), "_keys")[28]);
                 Assert.False(InputPane.Visible);
@@ -80,10 +78,8 @@ namespace PuddleUI2.Tests
                 app.Tap(App.Get<ToggleButton>(nav, "_btnSettings"));
                 Assert.Equal("Settings", App.PageName);
                 Help(app, "SettingsHelp");
-                app.Tap(On<Button>("Settings", "_btnAbout"));
-                Assert.Equal("About", App.PageName);
-                app.Tap(On<Button>("About", "_btnDone"));
-                Assert.Equal("Settings", App.PageName);
+                Open(app, "_btnAbout", "About");
+                Open(app, "_btnDone", "Settings");
 
                 var statusBar = App.Get<Canvas>(App.Root, "_statusBar");
                 app.Tap(App.Get<Button>(statusBar, "_btnExit"));

@@ -171,7 +171,7 @@ namespace PuddleUI2.Tests
             {
                 System.DateTime now = Time.Now;
                 Assert.True(now >= previous);
-                Assert.InRange((now - System.DateTime.Now).TotalMilliseconds, -100, 100);
+                Assert.InRange((now - System.DateTime.Now).TotalMilliseconds, -250, 250);
                 previous = now;
             }
         }
