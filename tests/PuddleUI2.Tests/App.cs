@@ -28,6 +28,8 @@ namespace PuddleUI2.Tests
             Environment.SetEnvironmentVariable("SOUND_DEVICE_FILE", Played);
             File.Delete(Played);
             Form = new MainForm();
+            // At its designed place (0,0), as on the phone, so Screen can read it on the display.
+            Form.StartPosition = FormStartPosition.Manual;
             Form.Show();
             Pump(100);
         }
@@ -72,6 +74,19 @@ namespace PuddleUI2.Tests
         {
             typeof(Control).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(Form, new object[] { new MouseEventArgs(MouseButtons.Left, 1, x, y, 0) });
+        }
+
+        /// <summary>The form's client area as the display shows it, read back from the display.</summary>
+        public byte[] Screen()
+        {
+            Rectangle r = Form.RectangleToScreen(Form.ClientRectangle);
+            using (Bitmap shot = new Bitmap(r.Width, r.Height))
+            using (MemoryStream data = new MemoryStream())
+            {
+                using (Graphics g = Graphics.FromImage(shot)) g.CopyFromScreen(r.Location, Point.Empty, r.Size);
+                shot.Save(data, System.Drawing.Imaging.ImageFormat.Bmp);
+                return data.ToArray();
+            }
         }
 
         /// <summary>The file the sound device stand-in writes what is played to.</summary>

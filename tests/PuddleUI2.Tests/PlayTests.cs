@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using Caxixi;
 using Caxixi.Motion;
 using Caxixi.Sound;
@@ -59,6 +60,7 @@ namespace PuddleUI2.Tests
                     App.Engine.FireMotionPulse += (type, amplitude, samples, time) => pulses.Add(type);
                     var pod = HomePods.Buttons[(int)PulseType.ePulseBottom];
                     var place = pod.Location;
+                    var screen = app.Screen();
                     var lines = new List<string>();
                     foreach (double y in new[] { 0.5, 1.0, 1.5, 2.0, 2.5, 2.5, 2.5, 2.0, 1.5, 1.2, 1.0, 0.8, 0.6, 0.5, 0.4, 0.3 })
                         for (int i = 0; i < 3; i++) lines.Add("0 " + y + " 1");
@@ -68,6 +70,7 @@ namespace PuddleUI2.Tests
                     Assert.True(App.PumpUntil(() => pod.Location != place, 500));
                     Assert.Equal(1, App.Hits(PulseType.ePulseBottom));
                     Assert.True(App.PumpUntil(() => pod.Location == place, 2000));
+                    Assert.True(App.PumpUntil(() => app.Screen().SequenceEqual(screen), 1000), "the pod's path stays on screen");
 
                     var power = App.Part<Caxixi.Utility.PowerManager>("_PowerManager");
                     Assert.True(App.Get<bool>(power, "_ResetFlag"));

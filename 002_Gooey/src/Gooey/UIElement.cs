@@ -209,6 +209,7 @@ namespace Gooey
             // Moved is raised with null EventArgs, so handlers must not read the args.
             set
             {
+                Invalidate();
                 _bounds.Location = value;
                 if (_Moved != null)
                     _Moved(this, null);
