@@ -188,6 +188,7 @@ namespace Caxixi
             }
             catch
             {
+                return false;
             }
             return true;
         }
@@ -242,6 +243,7 @@ namespace Caxixi
             }
             catch
             {
+                return false;
             }
             return true;
         }

@@ -184,9 +184,9 @@ namespace Caxixi
         {
 	
         // The configuration is saved before the engines stop, while the thresholds, timer interval
-        // and composer state can still be read.
-        ConfigSave();
-	
+        // and composer state can still be read. The engines stop even when saving throws.
+        try { ConfigSave(); }
+        finally {
 		    _CaxixiEngineX.Stop();
 		    _CaxixiEngineY.Stop();
 		    _CaxixiEngineZ.Stop();
@@ -194,6 +194,7 @@ namespace Caxixi
 		    _CaxixiNetwork.Disconnect();
 		    _CaxixiSequencer.Stop();
 		    _Composer.Stop();
+        }
 	
 		    return true;
 
@@ -768,8 +769,8 @@ namespace Caxixi
 	    public bool StudioSave( String ioFilename )
         {
 
-		    // Any old file is removed first, so if a save fails the file is left deleted or
-		    // partial rather than holding the previous session.
+		    // Any old file is removed first, so if a save fails the file is left deleted rather
+		    // than holding the previous session.
 		    if ( File.Exists( ioFilename ) ) { File.Delete( ioFilename ); }
 
 		    try {
@@ -802,7 +803,7 @@ namespace Caxixi
 			    
 			    }
 
-    	    } catch {}
+    	    } catch { RemoveFile( ioFilename ); return false; }
 
     	    return true;
 	    }
@@ -849,7 +850,7 @@ namespace Caxixi
 				    }
 			    }
 
-    	    } catch {}
+    	    } catch { return false; }
 
     	    return true;
 	    }
@@ -1141,7 +1142,7 @@ namespace Caxixi
 
 			    }
 
-    	    } catch {}
+    	    } catch { return false; }
 
     	    return true;
         }

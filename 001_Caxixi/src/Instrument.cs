@@ -110,7 +110,7 @@ namespace Caxixi
 
             }
 
-            catch { return true; }
+            catch { return false; }
 
             return true;
         }
@@ -127,7 +127,7 @@ namespace Caxixi
                     (int)_InstrumentRight, (int)_InstrumentDown, (int)_InstrumentUp);
             }
 
-            catch { return true; }
+            catch { return false; }
 
             return true;
         }

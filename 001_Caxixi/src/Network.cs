@@ -408,8 +408,8 @@ namespace Caxixi
                 {
                     FireNetworkPulse(
                         networkPulses[networkPulseIndex]._Instrument, 
-                        0,
-                        0
+                        networkPulses[networkPulseIndex]._Amplitude,
+                        networkPulses[networkPulseIndex]._Period
                         );
                 }
             }

@@ -91,11 +91,12 @@ namespace Caxixi.Motion
         }
 
         /// <summary>
-        /// Throws if no handler is attached, since the delegate is invoked without a null check.
+        /// A pulse with no handler attached is dropped.
         /// </summary>
         protected void InvokeFirePulse(PulseType pulseType, float pulseAmplitude, ushort numSamples, DateTime time)
         {
-            _FirePulse(pulseType, pulseAmplitude, numSamples, time);
+            MotionPulseHandler handler = _FirePulse;
+            if (handler != null) handler(pulseType, pulseAmplitude, numSamples, time);
         }
         #endregion
 
@@ -110,14 +111,14 @@ namespace Caxixi.Motion
         public int TimerInterval
         {
             get { return _TimerInterval; }
-            // The timer is disabled before Interval is changed and then re-enabled, so setting
-            // this also starts polling.
+            // The timer is disabled before Interval is changed and then re-enabled only while the
+            // engine is started, so a stopped engine stays stopped.
             set
             {
                 _TimerInterval = value;
                 _Timer.Enabled = false;
                 _Timer.Interval = value;
-                _Timer.Enabled = true;
+                _Timer.Enabled = _Started;
             }
         }
         #endregion

@@ -47,6 +47,7 @@ namespace Caxixi.Sound
 
         private void _Timer_Tick(Object sender, EventArgs e)
         {
+            if(_SoundBank == null) return;
             switch(_Counter)
             {
                 case 0: _SoundBank.LoadInstrument(Caxixi.Motion.PulseType.ePulseBottom, _Instrument.InstrumentBottomSound); break;

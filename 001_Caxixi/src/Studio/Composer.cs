@@ -317,6 +317,8 @@ namespace Caxixi.Studio
 
 					// Reallocates every track and pulse list, so all beats are discarded.
 					InitializeTracks();
+
+					_DirtyFlag = true;
 				}
 			}
 		}
@@ -408,6 +410,11 @@ namespace Caxixi.Studio
 			}
 			set
 			{
+				if (_Looper == null)
+				{
+					return;
+				}
+
 				_Ticks = value;
 
 				if (_Ticks < 1)
@@ -421,6 +428,8 @@ namespace Caxixi.Studio
 
 				// As with Beats, this clears all beats.
 				InitializeTracks();
+
+				_DirtyFlag = true;
 			}
 		}
 
@@ -625,9 +634,9 @@ namespace Caxixi.Studio
 			else
 			{
 				// Create a null SoundPulse at end of measure.
-				double endOfMeasure = numWholeMeasures * measureDuration;
-				// A marker at the end of the last whole measure: 8000 ms in the example, or 0 when
-				// no whole measure fits.
+				double endOfMeasure = iStartOffset + numWholeMeasures * measureDuration;
+				// A marker at the end of the last whole measure: 8000 ms after the start offset in
+				// the example, or at the offset when no whole measure fits.
 				SoundPulse soundPulse = new SoundPulse(0, 2, 10);
 				TimedSoundPulse timedSoundPulse = new TimedSoundPulse(endOfMeasure, soundPulse);
 				// Add it to the end of the list.
@@ -779,6 +788,11 @@ namespace Caxixi.Studio
 					return false;
 				}
 				int tempo = int.Parse(words[1]);
+				// Every beat length divides by the tempo.
+				if (tempo <= 0)
+				{
+					return false;
+				}
 			
 				line = iStreamReader.ReadLine();
 				if (line == null)
@@ -961,6 +975,7 @@ namespace Caxixi.Studio
 			}
 			catch
 			{
+				return false;
 			}
 
 			return true;
@@ -1031,6 +1046,7 @@ namespace Caxixi.Studio
 			}
 			catch
 			{
+				return false;
 			}
 
 			return true;

@@ -167,6 +167,7 @@ namespace Caxixi.Studio
             }
             catch (Exception)
             {
+                _Playing = false;
                 if (_Player != null)
                 {
                     _Player.Stop();
@@ -192,7 +193,7 @@ namespace Caxixi.Studio
 
         // data
         private SoundPlayer _Player; // SoundPlayer
-        private bool _Playing; // whether playing
+        private volatile bool _Playing; // whether playing
         private bool _Looping; // whether looping
         private DateTime _StartTime; // start time, useful
     }

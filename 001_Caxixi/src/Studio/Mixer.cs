@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using Caxixi.Sound;
@@ -187,9 +188,8 @@ namespace Caxixi.Studio
 
                     if (srcBytes != null)
                     {
-                        // Mixing adds raw bytes one at a time with byte overflow wrapping; carries
-                        // between the low and high bytes of a sample are not propagated.
-                        for (int i = 0; i < numBytes; i++) ioDataBytes[offset + i] += srcBytes[i];
+                        // Mixing adds whole 16-bit samples, clipped to the sample range.
+                        for (int i = 0; i + 1 < numBytes; i += 2) AddSample(srcBytes, i, ioDataBytes, offset + i);
                     }
                 }
             } // End if not eNone
@@ -218,18 +218,29 @@ namespace Caxixi.Studio
 
                     if (srcBytes != null)
                     {
-                        for (int i = 0; i < numBytes; i++)
+                        for (int i = 0; i + 1 < numBytes; i += 2)
                         {
                             // Modulo loop length wraps the tail of a late hit back to the start of
                             // the loop.
                             int modOffset = (offset + i) % loopLen;
-                            ioDataBytes[modOffset] += srcBytes[i];
+                            AddSample(srcBytes, i, ioDataBytes, modOffset);
                         }
                     }
                 }
             } // End if not eNone
 
             return true;
+        }
+
+        /// <summary>
+        /// Adds one little-endian 16-bit sample into another, clipped to the 16-bit range.
+        /// </summary>
+        private static void AddSample(byte[] iSrcBytes, int iSrcIndex, byte[] ioDataBytes, int iIndex)
+        {
+            int sum = BitConverter.ToInt16(ioDataBytes, iIndex) + BitConverter.ToInt16(iSrcBytes, iSrcIndex);
+            sum = Math.Max(short.MinValue, Math.Min(short.MaxValue, sum));
+            ioDataBytes[iIndex] = (byte)sum;
+            ioDataBytes[iIndex + 1] = (byte)(sum >> 8);
         }
      }
 }

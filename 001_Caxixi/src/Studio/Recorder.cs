@@ -403,6 +403,7 @@ namespace Caxixi.Studio
             }
             catch
             {
+                return false;
             }
             return true;
         }
@@ -453,6 +454,7 @@ namespace Caxixi.Studio
             }
             catch
             {
+                return false;
             }
             return true;
         }

@@ -268,9 +268,9 @@ namespace Caxixi.Studio
     /// <param name="iPulse">The pulse to record and/or transmit and play</param>
     private void OnSoundPulse(InstrumentSound iInstrument, float iAmplitude, ushort iPeriod, System.DateTime iTime)
     {
-      // A pulse is recorded at the current tick's bit. Two pulses in one tick set the same bit but
-      // both are added to the list.
-      if (_State == SequencerState.eRecording)
+      // A pulse is recorded at the current tick's bit. A measure holds one pulse per tick, so a
+      // second pulse in the same tick is dropped.
+      if (_State == SequencerState.eRecording && (_CurrentMeasure & _MeasureMask) == 0)
       {
         // Recording code block.
         _CurrentMeasure |= _MeasureMask;
@@ -278,7 +278,7 @@ namespace Caxixi.Studio
         this._LocalPulses[this._LocalMeasureCount].Add(pulse);
       }
 
-      if (_State == SequencerState.eCallResponse)
+      if (_State == SequencerState.eCallResponse && (this._NetworkMeasureOut._Measure & _MeasureMask) == 0)
       {
         // Switch to GarageBand call response mode
         this._NetworkMeasureOut._Measure |= _MeasureMask;

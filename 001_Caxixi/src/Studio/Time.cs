@@ -22,14 +22,16 @@ namespace Caxixi.Studio
                 now = System.DateTime.Now;
                 endSecond = now.Second;
             } while (startSecond == endSecond);
-            _Offset = Environment.TickCount % 1000;
+            _Offset = (Environment.TickCount % 1000 + 1000) % 1000;
         }
         
         public static DateTime Now
         {
             get
             {
-                int browserTickMs = Environment.TickCount % 1000;
+                // The tick counter goes negative after about 25 days, so the remainder is taken
+                // into 0..999.
+                int browserTickMs = (Environment.TickCount % 1000 + 1000) % 1000;
                 // The milliseconds are counted since the recorded phase. For example, _Offset 700
                 // and a tick remainder of 200 give 1000 - 500 = 500 ms.
                 int offsetMs = (browserTickMs >= _Offset) ? 

@@ -106,6 +106,7 @@ namespace Caxixi.Utility
 					shortestInterval = Math.Min(shortestInterval, timeout);
 				}
 			}
+			registryKey.Close();
 			
 			// Return the shortest interval in.
 			return shortestInterval * 950;		// 1000 - 50 padding interval.

@@ -21,6 +21,8 @@ namespace Caxixi.Utility
         {
             using(RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("ControlPanel\\MotionSensor", true))
             {
+                // A device without the motion sensor key or value has nothing to cache.
+                if (key == null || key.GetValue("AutoOrientation") == null) return false;
                 string value = key.GetValue("AutoOrientation").ToString();
                 _MotionSensorAutoOrientation = int.Parse(value);
 

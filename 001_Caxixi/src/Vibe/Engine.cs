@@ -96,7 +96,7 @@ namespace Caxixi.Vibe
     /// </summary>
     private void OnSoundPulse(InstrumentSound iInstrument, float amplitude, ushort numSamples, DateTime time)
     {
-      if (true == this._Vibe)
+      if (true == this._Vibe && this._hapticsNotes != null)
       {
         // Magnitude is set to full strength before each play, whatever the pulse amplitude.
         this._hapticsNotes[0].magnitude = 255;
@@ -109,6 +109,7 @@ namespace Caxixi.Vibe
     /// </summary>
     public void Vibrate()
     {
+      if (this._hapticsNotes == null) return;
       this._hapticsNotes[0].magnitude = 255;
       QuavilorMobileSdk.NET.Haptics.PlayNotes(_hapticsHandle, 1, this._hapticsNotes, false, this._defaultHapticsNotification);
     }
@@ -123,8 +124,8 @@ namespace Caxixi.Vibe
     private bool InitHaptics()
     {
       QuavilorMobileSdk.NET.Haptics.SetKey("YOUR_HAPTICS_LICENSE_KEY");
-      // If Open fails, the notes and notification are left null, and later play calls depend on
-      // them.
+      // If Open fails, the notes and notification are left null, and later play calls do
+      // nothing.
       if (QuavilorMobileSdk.NET.Haptics.Open(ref _hapticsHandle) != 0)
       {
         return false;

@@ -119,7 +119,7 @@ namespace Gooey
 
         public Page ActivePage
         {
-            get { return Pages[_currPage]; }
+            get { return Pages.ContainsKey(_currPage) ? Pages[_currPage] : null; }
         }
 
         public void ShowPopup(Page page)
@@ -142,6 +142,8 @@ namespace Gooey
             if (commandHandler != null)
             {
                 _inputPane.Visible = true;
+                // A client still attached from an earlier ShowKeyboard is detached first.
+                _keyboard.CommandPressed -= _keyboardClientCommandHandler;
                 _keyboardClientCommandHandler = commandHandler;
 
                 _keyboard.CommandPressed += _keyboardClientCommandHandler;

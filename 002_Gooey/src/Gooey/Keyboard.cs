@@ -184,7 +184,7 @@ namespace Gooey
 				// Lowering leaves '\n', '\b' and '_' unchanged.
 				charKey = charKey.ToString().ToLower()[0];
 			}
-      if ( charKey != '\0')
+      if ( charKey != '\0' && KeyPressed != null)
         KeyPressed(key, charKey);
 		}
 

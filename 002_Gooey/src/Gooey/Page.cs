@@ -34,6 +34,7 @@ namespace Gooey
         /// </summary>
         public void Close(PageResult result)
         {
+            _pageResult = result;
             if (_Closed != null)
                 _Closed(this, result);
         }

@@ -64,6 +64,7 @@ namespace Gooey
             //Send translated relativeEventArgs
             MouseEventArgs childRelativeEventArgs = new MouseEventArgs(e.Button, 1, e.X - Location.X, e.Y - Location.Y, 0);
 
+            if (!Visible) return null;
             // Children are tried last to first, so the most recently added child, drawn on top,
             // gets the tap. The first hit wins, and the container's own handlers run only when no
             // child took it.

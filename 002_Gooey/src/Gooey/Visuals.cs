@@ -252,7 +252,8 @@ namespace Gooey
 		public static void DrawRectangle(Color color, Rectangle rect)
 		{
 			rect.Offset(_renderOrigin.X, _renderOrigin.Y);
-			_gfxContext.FillRectangle(new SolidBrush(color), rect);
+			using (SolidBrush brush = new SolidBrush(color))
+				_gfxContext.FillRectangle(brush, rect);
 		}
 
 		/// <summary>

@@ -202,6 +202,10 @@ namespace PuddleUI2
             {
                 _contentRead[0] = "Help is currently unavailable.";
             }
+            finally
+            {
+                if (_xmlReader != null) _xmlReader.Close();
+            }
             
 
         }

@@ -223,6 +223,11 @@ namespace PuddleUI2
                         CaxixiCore.Engine.SetInstrumentDown(index);
                         break;
                     }
+                case PulseType.ePulseUp:
+                    {
+                        CaxixiCore.Engine.SetInstrumentSound(PulseType.ePulseUp, index);
+                        break;
+                    }
             } //switch
         }
 

@@ -67,7 +67,7 @@ namespace PuddleUI2
         }
         void KeyboardCommandHandler(string text, Keys key)
         {
-            if (key == Keys.Enter && text != null)                
+            if (key == Keys.Enter && !String.IsNullOrEmpty(text))                
             {
                 _exportFileName = text;
                 string path = Caxixi.Utility.Path.WavFolder() + _exportFileName + StudioExportPage._fileExtension;

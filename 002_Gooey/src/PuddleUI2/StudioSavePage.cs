@@ -61,9 +61,9 @@ namespace PuddleUI2
 
         private void KeyboardCommandHandler(string text, Keys key)
         {
-            // Only Enter with non-null text saves; any other key closes the page without saving
+            // Only Enter with a typed name saves; any other key closes the page without saving
             // and hides the list highlight.
-            if (key == Keys.Enter && text != null)
+            if (key == Keys.Enter && !String.IsNullOrEmpty(text))
             {
                 _saveFileName = text;
                 string fullpath = Path.CaxFolder() + _saveFileName;
