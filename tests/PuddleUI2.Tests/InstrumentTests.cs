@@ -108,7 +108,7 @@ namespace PuddleUI2.Tests
             using (App app = new App())
             {
                 App.Engine.ChoosePreset(9);
-                App.Engine.ThresholdX = 1.2;
+                App.Engine.ThresholdX = 1.1;
                 App.Engine.Vibration = false;
                 App.Engine.HandPreference = Handedness.eLeftHanded;
                 Instrument custom = new Instrument();
@@ -122,7 +122,7 @@ namespace PuddleUI2.Tests
             string saved = File.ReadAllText(config);
             using (new App(keepSavedState: true))
             {
-                Assert.Equal(1.2, App.Engine.ThresholdX, 6);
+                Assert.Equal(1.1, App.Engine.ThresholdX, 6);
                 Assert.False(App.Engine.Vibration);
                 Assert.Equal(Handedness.eLeftHanded, App.Engine.HandPreference);
                 Assert.Equal(InstrumentSound.eCongaHiMt, Sound(PulseType.ePulseLeft));
@@ -142,11 +142,43 @@ namespace PuddleUI2.Tests
             File.WriteAllText(config, saved.Substring(0, saved.IndexOf("Tempo")));
             using (new App(keepSavedState: true))
             {
-                Assert.Equal(1.2, App.Engine.ThresholdX, 6);
+                Assert.Equal(1.1, App.Engine.ThresholdX, 6);
                 Assert.False(App.Engine.Vibration);
                 Assert.Equal(InstrumentSound.eCaxixi, Sound(PulseType.ePulseTop));
                 Assert.Equal("Custom4", App.Engine.GetCustomInstrumentName(3));
             }
+
+            // A settings file that cannot be written still lets the exit stop the engines.
+            File.Delete(config);
+            Directory.CreateDirectory(config);
+            try
+            {
+                using (App app = new App(keepSavedState: true))
+                {
+                    app.Tap(App.Get<Button>(App.Get<Canvas>(App.Root, "_statusBar"), "_btnExit"));
+                    Assert.True(app.Form.IsDisposed);
+                    Assert.False(App.Part<EngineX>("_CaxixiEngineX").Started);
+                }
+            }
+            finally
+            {
+                Directory.Delete(config);
+            }
+        }
+
+        static StreamReader Reader(string text) { return new StreamReader(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(text))); }
+
+        [Fact]
+        public void ASettingOrInstrumentLineThatDoesNotParseOrAFailedWriteIsReportedAsAFailure()
+        {
+            CaxixiConfig config = new CaxixiConfig();
+            Assert.False(config.Load(Reader("PlayerName Me\nHanded Right\nThreshold x 1 1\n")));
+            Instrument instrument = new Instrument();
+            Assert.False(instrument.Load(Reader("Instrument Mine 1 x 1 1 1 1\n")));
+            var closed = new StreamWriter(new MemoryStream());
+            closed.Close();
+            Assert.False(instrument.Save(closed));
+            Assert.False(config.Save(closed));
         }
 
         [Fact]

@@ -52,8 +52,11 @@ namespace PuddleUI2.Tests
 
                 App.Engine.Echo = true;
                 App.Engine.SetInstrumentTop((int)InstrumentSound.eSnare);
+                var strength = new List<string>();
+                App.Part<Network>("_CaxixiNetwork").FireNetworkPulse += (instrument, amplitude, samples) => strength.Add(amplitude + " " + samples);
                 App.Engine.UIPulse(PulseType.ePulseTop, 2.0f, 100, DateTime.Now);
                 Assert.Equal((int)InstrumentSound.eSnare, Assert.Single(received));
+                Assert.Equal("2 100", Assert.Single(strength));
                 Assert.True(App.PumpUntil(() => App.HasPlayed(0x500)));
 
                 App.Engine.TransmitPulse = false;
@@ -80,6 +83,8 @@ namespace PuddleUI2.Tests
                 Assert.True(App.Engine.SequencerStateCallResponse());
                 App.Pump(50);
                 App.Engine.UIPulse(PulseType.ePulseBottom, 2.0f, 100, DateTime.Now);
+                // A second hit within the same 10 ms tick has no bit of its own in the measure.
+                App.Engine.UIPulse(PulseType.ePulseTop, 2.0f, 100, DateTime.Now);
                 Assert.True(App.PumpUntil(() => measures.Count > 0, 5000));
                 Assert.Equal((byte)InstrumentSound.eCowbell, Assert.Single(measures[0])._Instrument);
                 Assert.True(App.PumpUntil(() => played.Count > 0, 5000));

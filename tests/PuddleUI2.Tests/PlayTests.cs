@@ -44,6 +44,10 @@ namespace PuddleUI2.Tests
                 Assert.Equal(1, App.Hits(PulseType.ePulseBottom));
                 Assert.EndsWith("caxixi.wav", App.Patch(PulseType.ePulseBottom));
                 Assert.True(App.PumpUntil(() => App.HasPlayed(1111)));
+                App.Engine.SetInstrumentTop((int)InstrumentSound.eRideCymbal1);
+                Assert.EndsWith("RideCymbal1.wav", App.Patch(PulseType.ePulseTop));
+                App.Engine.SetInstrumentTop((int)InstrumentSound.eCrashCymbal1);
+                Assert.EndsWith("CrashCymbal1.wav", App.Patch(PulseType.ePulseTop));
             }
         }
 
@@ -58,6 +62,8 @@ namespace PuddleUI2.Tests
                 {
                     var pulses = new List<PulseType>();
                     App.Engine.FireMotionPulse += (type, amplitude, samples, time) => pulses.Add(type);
+                    // An engine that nothing listens to drops the pulse of the same shake.
+                    var unheard = new EngineY();
                     var pod = HomePods.Buttons[(int)PulseType.ePulseBottom];
                     var place = pod.Location;
                     var screen = app.Screen();
@@ -67,6 +73,7 @@ namespace PuddleUI2.Tests
                     File.WriteAllLines(motion, lines);
                     Assert.True(App.PumpUntil(() => pulses.Count > 0));
                     Assert.Equal(PulseType.ePulseBottom, Assert.Single(pulses));
+                    unheard.Stop();
                     Assert.True(App.PumpUntil(() => pod.Location != place, 500));
                     Assert.Equal(1, App.Hits(PulseType.ePulseBottom));
                     Assert.True(App.PumpUntil(() => pod.Location == place, 2000));
@@ -145,6 +152,13 @@ namespace PuddleUI2.Tests
                 app.Tap(App.Get<Button>(selection, "_btnDone"));
                 Assert.Equal("InstrumentEditor", App.PageName);
                 Assert.Equal((int)InstrumentSound.eCaxixi, App.Engine.GetInstrument(PulseType.ePulseRight));
+
+                // The picker opened for the Up direction, as the pods open it for theirs, assigns Up.
+                Visuals.Root.NavigateTo("InstrumentSoundSelection", PulseType.ePulseUp);
+                Assert.Equal("Sound Selection - Up", selection.Text);
+                selection.ListView.SelectedIndex = (int)InstrumentSound.eTriangle;
+                Assert.Equal((int)InstrumentSound.eTriangle, App.Engine.GetInstrument(PulseType.ePulseUp));
+                app.Tap(App.Get<Button>(selection, "_btnDone"));
                 Assert.Same(Resources.Skins["PodEditAssigned"], App.Get<ButtonSkin>(pods.Buttons[(int)PulseType.ePulseRight], "_skin"));
                 Assert.Same(Resources.Skins["PodEdit"], App.Get<ButtonSkin>(pods.Buttons[(int)PulseType.ePulseDown], "_skin"));
 

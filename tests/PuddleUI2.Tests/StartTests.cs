@@ -49,8 +49,12 @@ namespace PuddleUI2.Tests
                 var saveList = App.Page<SavePresetPage>("SavePreset").ListView;
                 app.Tap(App.Get<GridLayout>(saveList, "_gridLayout").GetCell(0, 0));
                 Assert.True(InputPane.Visible);
-                app.Tap(App.Get<ToggleButton[]>(App.Get<Keyboard>(App.Get<TextInputDialog>(App.Root, "_keyboard"), "_keyBoard"), "_keys")[28]);
+                var key = App.Get<ToggleButton[]>(App.Get<Keyboard>(App.Get<TextInputDialog>(App.Root, "_keyboard"), "_keyBoard"), "_keys")[28];
+                app.Tap(key);
                 Assert.False(InputPane.Visible);
+                // The hidden keyboard takes no mouse moves either.
+                Rectangle r = key.ScreenBounds;
+                Assert.NotSame(key, App.Root.PreviewMouseMove(null, new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.None, 0, r.X + 2, r.Y + 2, 0)));
                 Open(app, "_btnDone", "InstrumentEditor");
                 var circle = On<InstrumentCircle>("InstrumentEditor", "_uiInstrCircle");
                 app.Tap(circle.Buttons[(int)PulseType.ePulseLeft]);
@@ -85,6 +89,23 @@ namespace PuddleUI2.Tests
                 app.Tap(App.Get<Button>(statusBar, "_btnExit"));
                 App.Pump(50);
                 Assert.True(app.Form.IsDisposed);
+            }
+        }
+
+        [Fact]
+        public void TheProgramStartsOnADeviceWithoutTheMotionSensorSetting()
+        {
+            using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("ControlPanel\\MotionSensor", true))
+                key.DeleteValue("AutoOrientation");
+            try
+            {
+                using (App app = new App())
+                    Assert.Equal("Home", App.PageName);
+            }
+            finally
+            {
+                using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("ControlPanel\\MotionSensor", true))
+                    key.SetValue("AutoOrientation", 1);
             }
         }
     }

@@ -86,9 +86,9 @@ namespace PuddleUI2.Tests
         [Fact]
         public void PlayMixesOneMeasureOfTheUnmutedTracksAndTheMetronomeAndLoopsItUntilStop()
         {
-            App.WritePatch(InstrumentSound.eClaves, 0x100);
+            App.WritePatch(InstrumentSound.eClaves, 0x101);
             App.WritePatch(InstrumentSound.eCowbell, 0x10);
-            App.WritePatch(InstrumentSound.eTing, 0x1);
+            App.WritePatch(InstrumentSound.eTing, 0xFF);
             using (App app = new App())
             {
                 App.Engine.ComposerSetTrackInstrumentSound(0, InstrumentSound.eClaves);
@@ -103,10 +103,10 @@ namespace PuddleUI2.Tests
                 Assert.True(App.Engine.ComposerPlaying());
                 Assert.Same(Resources.Images["icon_play_on.png"], App.Get<Imaging.IImage>(App.Get<Canvas>(App.Root, "_statusBar"), "imgComposerStatus"));
                 string backing = Path.BackingTrackFilename();
-                Assert.Equal(0x101, App.SampleAt(backing, 0));
+                Assert.Equal(0x200, App.SampleAt(backing, 0));
                 Assert.Equal(0, App.SampleAt(backing, 250));
                 Assert.Equal(0x10, App.SampleAt(backing, 500));
-                Assert.Equal(0x100, App.SampleAt(backing, 750));
+                Assert.Equal(0x101, App.SampleAt(backing, 750));
                 Assert.Equal(705600 + 44, new FileInfo(backing.Replace('\\', '/')).Length);
                 App.Pump(300);
                 Assert.True(App.Part<Looper>("_Looper").Playing);
@@ -116,9 +116,20 @@ namespace PuddleUI2.Tests
                 app.Tap(Control<ToggleButton>("_btnMetronome"));
                 Assert.False(App.Engine.ComposerMetronomeFlag);
                 app.Tap(Control<ToggleButton>("_btnComposerPlay"));
-                Assert.Equal(0x100, App.SampleAt(backing, 0));
+                Assert.Equal(0x101, App.SampleAt(backing, 0));
                 Assert.Equal(0, App.SampleAt(backing, 500));
                 app.Tap(Control<ToggleButton>("_btnComposerPlay"));
+
+                // Other ticks per beat clear the tracks, and the next play mixes them again.
+                App.Engine.ComposerPlay();
+                App.Pump(300);
+                App.Engine.ComposerStop();
+                App.Pump(300);
+                App.Engine.ComposerSetTicks(1);
+                App.Engine.ComposerPlay();
+                Assert.Equal(0, App.SampleAt(backing, 0));
+                App.Pump(300);
+                App.Engine.ComposerStop();
             }
         }
 
@@ -253,8 +264,10 @@ namespace PuddleUI2.Tests
                 app.Type("tune\n");
                 var popup = App.Get<Canvas>(App.Root, "_popupPane");
                 Assert.True(popup.Visible);
-                app.Tap(App.Get<Button>(App.Get<System.Collections.Generic.List<UIElement>>(popup, "Children")[0], "_btnOption2"));
+                var question = (Page)App.Get<System.Collections.Generic.List<UIElement>>(popup, "Children")[0];
+                app.Tap(App.Get<Button>(question, "_btnOption2"));
                 Assert.False(popup.Visible);
+                Assert.Equal(PageResult.No, question.Result);
 
                 App.Engine.ComposerClearTrack(1);
                 App.Engine.ComposerSetTempo(90);
@@ -270,6 +283,35 @@ namespace PuddleUI2.Tests
                 Assert.Equal(120, tempo);
                 Assert.Equal(1, Track(1).GetTickValue(5));
                 Assert.Equal(45, Control<ComboBox>("_tempoComboBox").SelectedIndex);
+            }
+        }
+
+        [Fact]
+        public void ABrokenCompositionFileOrAFailedWriteIsReportedAndTheCompositionStaysAsItWas()
+        {
+            using (App app = new App())
+            {
+                App.Engine.ComposerSetBeatValue(1, 5, 1);
+                string good = Path.CaxFolder() + "good.cax", bad = Path.CaxFolder() + "bad.cax";
+                Assert.True(App.Engine.StudioSave(good));
+                string text = File.ReadAllText(good.Replace('\\', '/'));
+                foreach (string[] change in new[] { new[] { "Version 0", "Version x" }, new[] { "Tempo 120", "Tempo x" },
+                    new[] { "Tempo 120", "Tempo 0" }, new[] { "#RecordingPulses 0", "#RecordingPulses x" } })
+                {
+                    File.WriteAllText(bad.Replace('\\', '/'), text.Replace(change[0], change[1]));
+                    Assert.False(App.Engine.StudioLoad(bad), change[1]);
+                    int beat = 0, tempo = 0;
+                    App.Engine.ComposerGetBeatValue(1, 5, ref beat);
+                    App.Engine.ComposerGetTempo(ref tempo);
+                    Assert.Equal(1, beat);
+                    Assert.Equal(120, tempo);
+                }
+
+                Assert.False(App.Engine.StudioSave(Path.CaxFolder() + "missing\\tune.cax"));
+                var closed = new StreamWriter(new MemoryStream());
+                closed.Close();
+                Assert.False(App.Part<Composer>("_Composer").Save(closed));
+                Assert.False(App.Part<Recorder>("_Recorder").Save(closed));
             }
         }
 
