@@ -1270,9 +1270,8 @@ namespace Caxixi
 
         private void OnPulse( Motion.PulseType pulseType, float amplitude, ushort numSamples, DateTime time )
         {
-            // Throws NullReferenceException when no FireMotionPulse handler is attached, and then
-            // the power manager reset below does not run for that pulse.
-            _FireMotionPulse.Invoke( pulseType, amplitude, numSamples, time );
+            // With no FireMotionPulse handler attached, the pulse still resets the power manager.
+            if ( _FireMotionPulse != null ) _FireMotionPulse.Invoke( pulseType, amplitude, numSamples, time );
 		    // Each motion pulse resets the power manager, so shaking the handset counts as
 		    // activity.
 		    _PowerManager.Reset();

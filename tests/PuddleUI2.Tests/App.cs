@@ -90,7 +90,7 @@ namespace PuddleUI2.Tests
         }
 
         /// <summary>The file the sound device stand-in writes what is played to.</summary>
-        static string Played { get { return Path.Combine(Path.GetDirectoryName(typeof(App).Assembly.Location), "played.raw"); } }
+        public static string Played { get { return Path.Combine(Path.GetDirectoryName(typeof(App).Assembly.Location), "played.raw"); } }
 
         /// <summary>
         /// Writes a patch of 50 ms holding one sample value, 16-bit stereo 44.1 kHz, where SoundBank

@@ -44,6 +44,9 @@ namespace PuddleUI2.Tests
                 Assert.Equal(1, App.Hits(PulseType.ePulseBottom));
                 Assert.EndsWith("caxixi.wav", App.Patch(PulseType.ePulseBottom));
                 Assert.True(App.PumpUntil(() => App.HasPlayed(1111)));
+                // A sound map with no bank to play through skips its periodic reload.
+                typeof(SoundMap).GetMethod("_Timer_Tick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(new SoundMap(null), new object[] { null, EventArgs.Empty });
                 App.Engine.SetInstrumentTop((int)InstrumentSound.eRideCymbal1);
                 Assert.EndsWith("RideCymbal1.wav", App.Patch(PulseType.ePulseTop));
                 App.Engine.SetInstrumentTop((int)InstrumentSound.eCrashCymbal1);

@@ -122,14 +122,16 @@ namespace PuddleUI2.Tests
 
                 // Other ticks per beat clear the tracks, and the next play mixes them again.
                 App.Engine.ComposerPlay();
-                App.Pump(300);
                 App.Engine.ComposerStop();
-                App.Pump(300);
                 App.Engine.ComposerSetTicks(1);
                 App.Engine.ComposerPlay();
                 Assert.Equal(0, App.SampleAt(backing, 0));
-                App.Pump(300);
+                // A stop right after play ends the loop.
                 App.Engine.ComposerStop();
+                App.Pump(300);
+                long played = new FileInfo(App.Played).Length;
+                App.Pump(500);
+                Assert.Equal(played, new FileInfo(App.Played).Length);
             }
         }
 

@@ -100,9 +100,13 @@ namespace Caxixi.Studio
         /// <returns>true/false</returns>
         public bool Stop()
         {
-            // This only clears the flag. The worker thread notices within about 100 ms and stops
-            // the sound, so Playing can be false while audio is still ending.
+            // The sound stops here, so a Load or Play that follows at once finds the player
+            // silent. The worker thread notices the flag within about 100 ms and ends.
             _Playing = false;
+            if (_Player != null)
+            {
+                _Player.Stop();
+            }
 
             return true;
         }
@@ -117,6 +121,12 @@ namespace Caxixi.Studio
                 return false;
             }
 
+            // The previous worker ends first, so two workers never drive the player.
+            if (_Worker != null)
+            {
+                _Worker.Join();
+            }
+
             Thread t = new Thread(new ThreadStart(PlayThreadFunction));
             if (t == null)
             {
@@ -126,6 +136,7 @@ namespace Caxixi.Studio
             // The flag is set before the thread starts, so the wait loop sees true and another
             // Play or PlayLooping call is refused.
             _Playing = true;
+            _Worker = t;
             t.Start();
 
             return true;
@@ -144,13 +155,15 @@ namespace Caxixi.Studio
                 // StartTime is taken on the worker thread, so it can lag the Start call.
                 _StartTime = Time.Now;
 
+                // A loop is played here one pass at a time, so a Stop that comes before the sound
+                // has begun still ends it.
                 if (_Looping)
-                    _Player.PlayLooping();
+                    while (_Playing) _Player.PlaySync();
                 else
                     _Player.Play();
 
-                // SoundPlayer.Play and PlayLooping return at once. This loop keeps the thread
-                // alive until Stop, polling every 100 ms.
+                // SoundPlayer.Play returns at once. This loop keeps the thread alive until Stop,
+                // polling every 100 ms.
                 while (_Playing)
                 {
                     // important: release the CPU if this thread function is handing around too long
@@ -194,6 +207,7 @@ namespace Caxixi.Studio
         // data
         private SoundPlayer _Player; // SoundPlayer
         private volatile bool _Playing; // whether playing
+        private Thread _Worker; // the thread that plays
         private bool _Looping; // whether looping
         private DateTime _StartTime; // start time, useful
     }
