@@ -250,37 +250,36 @@ namespace Caxixi
 
 	    public bool SetInstrumentTop( int iInstrument )
 	    {
-		    // 52 is the number of accepted InstrumentSound values. Every range check against it in
-		    // this class must change if that enum grows.
-		    if ( iInstrument < 0 || iInstrument >= 52 ) return false;
+		    // eNumSounds bounds the accepted InstrumentSound values.
+		    if ( iInstrument < 0 || iInstrument >= (int) InstrumentSound.eNumSounds ) return false;
 		    _SoundMap.InstrumentTop = (InstrumentSound) iInstrument;
 		    return true;
 	    }
 
 	    public bool SetInstrumentBottom( int iInstrument )
 	    {
-		    if ( iInstrument < 0 || iInstrument >= 52 ) return false;
+		    if ( iInstrument < 0 || iInstrument >= (int) InstrumentSound.eNumSounds ) return false;
 		    _SoundMap.InstrumentBottom = (InstrumentSound) iInstrument;
 		    return true;
 	    }
 
 	    public bool SetInstrumentLeft( int iInstrument )
 	    {
-		    if ( iInstrument < 0 || iInstrument >= 52 ) return false;
+		    if ( iInstrument < 0 || iInstrument >= (int) InstrumentSound.eNumSounds ) return false;
 		    _SoundMap.InstrumentLeft = (InstrumentSound) iInstrument;
 		    return true;
 	    }
 
 	    public bool SetInstrumentRight( int iInstrument )
 	    {
-		    if ( iInstrument < 0 || iInstrument >= 52 ) return false;
+		    if ( iInstrument < 0 || iInstrument >= (int) InstrumentSound.eNumSounds ) return false;
 		    _SoundMap.InstrumentRight = (InstrumentSound) iInstrument;
 		    return true;
 	    }
 
 	    public bool SetInstrumentDown( int iInstrument )
 	    {
-		    if ( iInstrument < 0 || iInstrument >= 52 ) return false;
+		    if ( iInstrument < 0 || iInstrument >= (int) InstrumentSound.eNumSounds ) return false;
 		    _SoundMap.InstrumentDown = (InstrumentSound) iInstrument;
 		    return true;
 	    }
@@ -831,8 +830,8 @@ namespace Caxixi
 				    if ( tVersion[0] != "Version" )	return false;
 				    int tFileVersion = System.Int32.Parse( tVersion[1] );
 
-				    // Only version 0 files are accepted, which matches what _Version writes.
-				    if ( tFileVersion != 0 )
+				    // Only files of the version that _Version writes are accepted.
+				    if ( tFileVersion != _Version )
 					    return false;
     	
 				    // Sections may come in any order, and unknown tokens are skipped. Each Load is
@@ -1077,7 +1076,7 @@ namespace Caxixi
 				    if ( tVersion[0] != "Version" ) return false;
 				    int tFileVersion = Int32.Parse( tVersion[1] );
 
-				    if ( tFileVersion != 0 ) return false;
+				    if ( tFileVersion != _Version ) return false;
 
 				    while ( (tToken = tStream.ReadLine()) != null )
 				    {
@@ -1261,7 +1260,7 @@ namespace Caxixi
 
         public void PlayInstrumentSound( int iInstrument )
         {
-            if ( iInstrument < 0 || iInstrument >= 52 ) return;
+            if ( iInstrument < 0 || iInstrument >= (int) InstrumentSound.eNumSounds ) return;
             if ( _SoundBank != null )
             {
                 _SoundBank.Play( (InstrumentSound) iInstrument );

@@ -83,29 +83,29 @@ namespace Caxixi
 
                 int instrumentIdx;
                 instrumentIdx = Int32.Parse(words[2]);
-                // Only the upper bound 52 is checked; negative values are cast as they are. A
-                // rejected field leaves earlier fields already assigned.
-                if (instrumentIdx > 52) return false;
+                // Only the upper bound eNumSounds is checked; negative values are cast as they
+                // are. A rejected field leaves earlier fields already assigned.
+                if (instrumentIdx > (int)InstrumentSound.eNumSounds) return false;
                 _InstrumentBottom = (InstrumentSound)instrumentIdx;
 
                 instrumentIdx = Int32.Parse(words[3]);
-                if (instrumentIdx > 52) return false;
+                if (instrumentIdx > (int)InstrumentSound.eNumSounds) return false;
                 _InstrumentTop = (InstrumentSound)instrumentIdx;
 
                 instrumentIdx = Int32.Parse(words[4]);
-                if (instrumentIdx > 52) return false;
+                if (instrumentIdx > (int)InstrumentSound.eNumSounds) return false;
                 _InstrumentLeft = (InstrumentSound)instrumentIdx;
 
                 instrumentIdx = Int32.Parse(words[5]);
-                if (instrumentIdx > 52) return false;
+                if (instrumentIdx > (int)InstrumentSound.eNumSounds) return false;
                 _InstrumentRight = (InstrumentSound)instrumentIdx;
 
                 instrumentIdx = Int32.Parse(words[6]);
-                if (instrumentIdx > 52) return false;
+                if (instrumentIdx > (int)InstrumentSound.eNumSounds) return false;
                 _InstrumentDown = (InstrumentSound)instrumentIdx;
 
                 instrumentIdx = Int32.Parse(words[7]);
-                if (instrumentIdx > 52) return false;
+                if (instrumentIdx > (int)InstrumentSound.eNumSounds) return false;
                 _InstrumentUp = (InstrumentSound)instrumentIdx;
 
             }

@@ -31,8 +31,7 @@ namespace Caxixi.Motion
     public override bool Start()
     {
       // Start accelerometer sampling
-      int hr = (int)Accelerometer.GetVector(ref _CurrGVector);
-      if (hr != 0)
+      if (Accelerometer.GetVector(ref _CurrGVector) != SmiResultCode.Success)
       {
         return false;
       }

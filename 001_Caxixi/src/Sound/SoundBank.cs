@@ -1,3 +1,4 @@
+using Caxixi.Motion;
 using Caxixi.Utility;
 
 namespace Caxixi.Sound
@@ -60,8 +61,7 @@ namespace Caxixi.Sound
         }
 
         /// <summary>
-        /// Direction rows are fixed: 0 bottom, 1 top, 2 left, 3 right, 4 down, 5 up. They must
-        /// match the int values of PulseType used by Play.
+        /// Each direction's row is the int value of its PulseType, as in Play.
         /// </summary>
         public bool LoadInstrument(Instrument iInstrument) //Loads all, synchronizes SoundBank & Instrument
 		{
@@ -70,8 +70,8 @@ namespace Caxixi.Sound
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
-					_TonePlayer[0, i].SoundLocation = _PatchLocation[(int)sound];
-					_TonePlayer[0, i].Load();
+					_TonePlayer[(int)PulseType.ePulseBottom, i].SoundLocation = _PatchLocation[(int)sound];
+					_TonePlayer[(int)PulseType.ePulseBottom, i].Load();
 				}
 			}
 
@@ -80,8 +80,8 @@ namespace Caxixi.Sound
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
-					_TonePlayer[1, i].SoundLocation = _PatchLocation[(int)sound];
-					_TonePlayer[1, i].Load();
+					_TonePlayer[(int)PulseType.ePulseTop, i].SoundLocation = _PatchLocation[(int)sound];
+					_TonePlayer[(int)PulseType.ePulseTop, i].Load();
 				}
 			}
 
@@ -90,8 +90,8 @@ namespace Caxixi.Sound
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
-					_TonePlayer[2, i].SoundLocation = _PatchLocation[(int)sound];
-					_TonePlayer[2, i].Load();
+					_TonePlayer[(int)PulseType.ePulseLeft, i].SoundLocation = _PatchLocation[(int)sound];
+					_TonePlayer[(int)PulseType.ePulseLeft, i].Load();
 				}
 			}
 
@@ -100,8 +100,8 @@ namespace Caxixi.Sound
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
-					_TonePlayer[3, i].SoundLocation = _PatchLocation[(int)sound];
-					_TonePlayer[3, i].Load();
+					_TonePlayer[(int)PulseType.ePulseRight, i].SoundLocation = _PatchLocation[(int)sound];
+					_TonePlayer[(int)PulseType.ePulseRight, i].Load();
 				}
 			}
 
@@ -110,8 +110,8 @@ namespace Caxixi.Sound
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
-					_TonePlayer[4, i].SoundLocation = _PatchLocation[(int)sound];
-					_TonePlayer[4, i].Load();
+					_TonePlayer[(int)PulseType.ePulseDown, i].SoundLocation = _PatchLocation[(int)sound];
+					_TonePlayer[(int)PulseType.ePulseDown, i].Load();
 				}
 			}
 
@@ -120,8 +120,8 @@ namespace Caxixi.Sound
 			{
 				for(int i = 0; i < _NumBuffers; ++i)
 				{
-					_TonePlayer[5, i].SoundLocation = _PatchLocation[(int)sound];
-					_TonePlayer[5, i].Load();
+					_TonePlayer[(int)PulseType.ePulseUp, i].SoundLocation = _PatchLocation[(int)sound];
+					_TonePlayer[(int)PulseType.ePulseUp, i].Load();
 				}
 			}
 			return true;

@@ -637,7 +637,7 @@ namespace Caxixi.Studio
 				double endOfMeasure = iStartOffset + numWholeMeasures * measureDuration;
 				// A marker at the end of the last whole measure: 8000 ms after the start offset in
 				// the example, or at the offset when no whole measure fits.
-				SoundPulse soundPulse = new SoundPulse(0, 2, 10);
+				SoundPulse soundPulse = new SoundPulse((byte) InstrumentSound.eNone, 2, 10);
 				TimedSoundPulse timedSoundPulse = new TimedSoundPulse(endOfMeasure, soundPulse);
 				// Add it to the end of the list.
 				oLoopPulses.Add(timedSoundPulse);
@@ -680,7 +680,7 @@ namespace Caxixi.Studio
 			
 				// Set up a template sound pulse.
 				double time = 0;
-				SoundPulse nullSoundPulse = new SoundPulse(0, 2, 10);
+				SoundPulse nullSoundPulse = new SoundPulse((byte) InstrumentSound.eNone, 2, 10);
 				TimedSoundPulse timedNullSoundPulse = new TimedSoundPulse(time, nullSoundPulse);
 
 				// Get backing track measure duration.
@@ -1155,7 +1155,7 @@ namespace Caxixi.Studio
 
 			// Set up a template sound pulse.
 			double time = 0;
-			SoundPulse nullSoundPulse = new SoundPulse(0, 2, 10);
+			SoundPulse nullSoundPulse = new SoundPulse((byte) InstrumentSound.eNone, 2, 10);
 			TimedSoundPulse timedNullSoundPulse = new TimedSoundPulse(time, nullSoundPulse);
 
 			// Get backing track measure duration.
@@ -1198,7 +1198,7 @@ namespace Caxixi.Studio
 
 			// Setup a new SoundPulse.
 			double time = 0;
-			SoundPulse soundPulse = new SoundPulse(50, 1, 10);
+			SoundPulse soundPulse = new SoundPulse((byte) InstrumentSound.eTing, 1, 10);
 			TimedSoundPulse timedSoundPulse = new TimedSoundPulse(time, soundPulse);
 			// Put it on the beginning of the list.
 			_MetronomePulseList.Add(timedSoundPulse);
