@@ -142,8 +142,6 @@ namespace Caxixi.Motion
             else
            {
                 // Used when checking threshold.
-                float y = _CurrGVector.x;
-                float x = _CurrGVector.y;
                 float z = _CurrGVector.z;
                 // Deviation of z from 1 g is the measure for this engine.
                 _CurrMod2 = Math.Abs(z - 1);
@@ -159,8 +157,6 @@ namespace Caxixi.Motion
             Accelerometer.GetVector(ref _CurrGVector);
 
             // Used when checking threshold.
-            float y = _CurrGVector.x;
-            float x = _CurrGVector.y;
             float z = _CurrGVector.z;
             _CurrMod2 = (float)Math.Abs(z - 1.0);
 

@@ -37,10 +37,8 @@ namespace Caxixi.Motion
       }
 
       float x = _CurrGVector.x;
-      float y = _CurrGVector.y;
-      float z = _CurrGVector.z;
 
-      // Only the x axis is used, so y and z are read but have no effect.
+      // Only the x axis is used.
       _CurrMod2 = Math.Abs(x);
       _Timer.Enabled = true;
       _Started = true;
@@ -57,8 +55,6 @@ namespace Caxixi.Motion
       Accelerometer.GetVector(ref _CurrGVector);
 
       float x = _CurrGVector.x;
-      float y = _CurrGVector.y;
-      float z = _CurrGVector.z;
       
       // Amplitude is |x| alone. Left or right is chosen later from the sign of x.
       _CurrMod2 = (float)Math.Abs(x);

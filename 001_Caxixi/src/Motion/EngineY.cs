@@ -7,8 +7,7 @@ using Caxixi.Studio;
 namespace Caxixi.Motion
 {
     /// <summary>
-    /// Detects top and bottom strikes from the magnitude of the sensor's x component, stored here
-    /// in the local named x.
+    /// Detects top and bottom strikes from the magnitude of the sensor's y component.
     /// </summary>
     public class EngineY : Engine
     {
@@ -28,12 +27,8 @@ namespace Caxixi.Motion
             else
             {
                 // Used when checking threshold.
-                float y = _CurrGVector.x;
-                float x = _CurrGVector.y;
-                float z = _CurrGVector.z;
-                // The local x holds the sensor's y component, because the axes are swapped when
-                // read.
-                _CurrMod2 = Math.Abs(x);
+                float y = _CurrGVector.y;
+                _CurrMod2 = Math.Abs(y);
 
                 _Timer.Enabled = true;
                 _Started = true; ok = true;
@@ -46,10 +41,8 @@ namespace Caxixi.Motion
             Accelerometer.GetVector(ref _CurrGVector);
             
             // Used when checking threshold.
-            float y = _CurrGVector.x;
-            float x = _CurrGVector.y;
-            float z = _CurrGVector.z;
-            _CurrMod2 = Math.Abs(x);
+            float y = _CurrGVector.y;
+            _CurrMod2 = Math.Abs(y);
 
             if (!_PulseStart)   // Start a new pulse.
             {
@@ -87,7 +80,7 @@ namespace Caxixi.Motion
 
                             // The sign of the current sample picks the direction: negative fires
                             // Top, otherwise Bottom.
-                            if (x < 0) InvokeFirePulse(PulseType.ePulseTop, _PulseAmplitude, _NumSamplesInPulse, timeNow);
+                            if (y < 0) InvokeFirePulse(PulseType.ePulseTop, _PulseAmplitude, _NumSamplesInPulse, timeNow);
                             else InvokeFirePulse(PulseType.ePulseBottom, _PulseAmplitude, _NumSamplesInPulse, timeNow);
                         }
                     }
