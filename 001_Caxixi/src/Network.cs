@@ -135,28 +135,28 @@ namespace Caxixi
             // Calling Connect while already connected does nothing and returns false.
             if (false == _Connected)
             {
-                bool iCustomized = false;
+                bool enableLogging = false;
                 
                 switch (iConnectionType)
                 {
                     case ConnectionType.USBConnection:
                         {
-                            result = Networking.Initialize(8765, "203.0.113.10", ConnectionType.WiFiConnection, iCustomized);
+                            result = Networking.Initialize(8765, "203.0.113.10", ConnectionType.WiFiConnection, enableLogging);
                         }
                         break;
                     case ConnectionType.WiFiConnection:
                         {
-                            result = Networking.Initialize(8765, "203.0.113.10", ConnectionType.WiFiConnection, iCustomized);
+                            result = Networking.Initialize(8765, "203.0.113.10", ConnectionType.WiFiConnection, enableLogging);
                         }
                         break;
                     case ConnectionType.BlueToothConnection:
                         {
-                            result = Networking.Initialize(1, "00:11:22:33:44:55", ConnectionType.BlueToothConnection, iCustomized);
+                            result = Networking.Initialize(1, "00:11:22:33:44:55", ConnectionType.BlueToothConnection, enableLogging);
                         }
                         break;
                     case ConnectionType.NetworkConnection:
                         {
-                            result = Networking.Initialize(8765, "203.0.113.10", ConnectionType.NetworkConnection, iCustomized);
+                            result = Networking.Initialize(8765, "203.0.113.10", ConnectionType.NetworkConnection, enableLogging);
                         }
                         break;
                 }
@@ -361,9 +361,9 @@ namespace Caxixi
                     {
                         pulses[measurePulseIndex] = new NetworkPulse();
                         pulses[measurePulseIndex]._PlayerID = (byte)_PlayerID;
-                        pulses[measurePulseIndex]._Instrument = (byte)iPulseList[measurePulseIndex]._Instrument;
-                        pulses[measurePulseIndex]._Amplitude = (float)iPulseList[measurePulseIndex]._Amplitude;
-                        pulses[measurePulseIndex]._Period = (ushort)iPulseList[measurePulseIndex]._Period;
+                        pulses[measurePulseIndex]._Instrument = iPulseList[measurePulseIndex]._Instrument;
+                        pulses[measurePulseIndex]._Amplitude = iPulseList[measurePulseIndex]._Amplitude;
+                        pulses[measurePulseIndex]._Period = iPulseList[measurePulseIndex]._Period;
                     }
 
                 }
@@ -456,7 +456,7 @@ namespace Caxixi
                 {
                     networkMeasures[measureIndex].numPulses = (byte)remainingPulses;
                 }
-                remainingPulses -= (uint)networkMeasures[measureIndex].numPulses;
+                remainingPulses -= networkMeasures[measureIndex].numPulses;
 
                 networkMeasures[measureIndex].pulses = new NetworkPulse[networkMeasures[measureIndex].numPulses];
 
@@ -548,7 +548,7 @@ namespace Caxixi
                 {
                     memberBroadcasts[memberBroadcastsIndex]._NumIDs = (byte)remainingIDs;
                 }
-                remainingIDs -= (uint)memberBroadcasts[memberBroadcastsIndex]._NumIDs;
+                remainingIDs -= memberBroadcasts[memberBroadcastsIndex]._NumIDs;
 
                 memberBroadcasts[memberBroadcastsIndex]._MemberIDs = new int[memberBroadcasts[memberBroadcastsIndex]._NumIDs];
                 for (int IDsIndex = 0; IDsIndex < memberBroadcasts[memberBroadcastsIndex]._NumIDs; IDsIndex++)

@@ -57,7 +57,7 @@ namespace Caxixi.Motion
       float x = _CurrGVector.x;
       
       // Amplitude is |x| alone. Left or right is chosen later from the sign of x.
-      _CurrMod2 = (float)Math.Abs(x);
+      _CurrMod2 = Math.Abs(x);
 
       if (false == _PulseStart)
       {

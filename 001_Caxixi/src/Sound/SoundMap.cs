@@ -80,7 +80,7 @@ namespace Caxixi.Sound
         private void OnPulse(PulseType pulseType, float amplitude, ushort numSamples, DateTime time)
         {
 			InstrumentSound inst = GetInstrumentSound(pulseType);
-            if((int)inst != (int)InstrumentSound.eNone)
+            if(inst != InstrumentSound.eNone)
             {
 				// Play sound locally if SoundBank isn't initialized to something equivalent.
 				if(_SoundBank != null)

@@ -884,8 +884,7 @@ namespace Caxixi.Studio
 					trackInstrumentSound[track] = (InstrumentSound) instrumentSound;
 					// Only the exact text Boolean.TrueString, which Save writes, mutes a track.
 					// Anything else reads as unmuted.
-					bool flag = Boolean.TrueString == words[3] ? true : false;
-					trackMuteFlag[track] = flag;
+					trackMuteFlag[track] = Boolean.TrueString == words[3];
 				}
 
 				line = iStreamReader.ReadLine();

@@ -99,7 +99,7 @@ namespace Caxixi.Studio
         {
             if (iSoundBank == null) return false;
 
-            _PatchData = new PatchData[(int)iSoundBank.NumPatches];
+            _PatchData = new PatchData[iSoundBank.NumPatches];
             
             if (_PatchData == null) return false;
             
@@ -137,7 +137,7 @@ namespace Caxixi.Studio
                 // We add numBytes to the end of the file to make sure the last track is complete.
                 numBytes = NumBytes(time);
 
-                int patchIdx = (int)iPulseList[i]._SoundPulse._Instrument;
+                int patchIdx = iPulseList[i]._SoundPulse._Instrument;
 
                 if (patchIdx != 0)
                 {

@@ -54,7 +54,7 @@ namespace Caxixi.Studio
 				ascii.GetChars(byteValue, 0, 4, _Header, 0);
 				_FileStream.Read(byteValue, 0, 4); //Size of the RIFF chunk to follow
 				_FileStream.Read(byteValue, 0, 4); //Wave identifier
-				ascii.GetChars(byteValue, 0, 4, _RIFF, 0);
+				ascii.GetChars(byteValue, 0, 4, _Wave, 0);
 				_FileStream.Read(byteValue, 0, 4); //Fmt chunk id
 				_FileStream.Read(byteValue, 0, 4); //Fmt chunk size
 				_FileStream.Read(byteValue, 0, 2); //Audio format, 1 for PCM
@@ -177,11 +177,11 @@ namespace Caxixi.Studio
 
                 byteValue = ascii.GetBytes(_WaveString);
                 _FileStream.Write(byteValue, 0, 4);
-                if(_RIFF == null)
+                if(_Wave == null)
                 {
-                    _RIFF = new char[4];
+                    _Wave = new char[4];
                 }
-                _WaveString.CopyTo(0, _RIFF, 0, 4);
+                _WaveString.CopyTo(0, _Wave, 0, 4);
 
                 byteValue = ascii.GetBytes(_FormatString);
                 _FileStream.Write(byteValue, 0, 4);
@@ -315,7 +315,7 @@ namespace Caxixi.Studio
             _NumSamplesRemaining = 0;
 
             _Header = new char[4];
-            _RIFF = new char[4];
+            _Wave = new char[4];
             _NumChannels = 2;
             _SamplingRate = 44100;
             // Matches the defaults: 44,100 Hz, 2 channels, 16 bits gives 176,400.
@@ -339,7 +339,7 @@ namespace Caxixi.Studio
 		private int _NumSamplesRemaining;
 
 		private char[] _Header;
-		private char[] _RIFF;
+		private char[] _Wave;
 
 		private byte _NumChannels;
 		private int _SamplingRate;

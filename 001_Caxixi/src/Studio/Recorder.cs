@@ -428,7 +428,7 @@ namespace Caxixi.Studio
                 {
                     TimedSoundPulse pulse = _BackingPulseList[i];
                     ioStreamWriter.WriteLine("{0} {1} {2} {3} {4}",
-                        (int)0,
+                        0,
                         pulse._Time,
                         pulse._SoundPulse._Instrument,
                         pulse._SoundPulse._Amplitude,
@@ -442,7 +442,7 @@ namespace Caxixi.Studio
                 {
                     TimedSoundPulse pulse = _PulseList[i];
                     ioStreamWriter.WriteLine("{0} {1} {2} {3} {4}",
-                        (int)1,
+                        1,
                         pulse._Time,
                         pulse._SoundPulse._Instrument,
                         pulse._SoundPulse._Amplitude,

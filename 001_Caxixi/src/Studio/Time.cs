@@ -31,11 +31,11 @@ namespace Caxixi.Studio
             {
                 // The tick counter goes negative after about 25 days, so the remainder is taken
                 // into 0..999.
-                int browserTickMs = (Environment.TickCount % 1000 + 1000) % 1000;
+                int tickMs = (Environment.TickCount % 1000 + 1000) % 1000;
                 // The milliseconds are counted since the recorded phase. For example, _Offset 700
                 // and a tick remainder of 200 give 1000 - 500 = 500 ms.
-                int offsetMs = (browserTickMs >= _Offset) ? 
-                    browserTickMs - _Offset : 1000 - (_Offset - browserTickMs);
+                int offsetMs = (tickMs >= _Offset) ? 
+                    tickMs - _Offset : 1000 - (_Offset - tickMs);
                 DateTime now = System.DateTime.Now;
                 DateTime time = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second, offsetMs);
                 // Near a second boundary the two clocks can disagree on the second; the one nearest
