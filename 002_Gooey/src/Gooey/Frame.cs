@@ -169,10 +169,9 @@ namespace Gooey
         /// </summary>
         private void popup_Closed(Page sender, PageResult result)
         {
-            Page p = sender;
             _popupPane.ClearChildren();
             _popupPane.Visible = false;
-            p.Closed -= _popupClosedHandler;
+            sender.Closed -= _popupClosedHandler;
         }
 
         #endregion

@@ -165,7 +165,6 @@ namespace Gooey
 
         public void Dock(Docking dock, int margin)
         {
-            var parent = Parent;
         }
 
         /// <summary>Subclasses should setup state and return true if successful</summary>
@@ -194,8 +193,7 @@ namespace Gooey
                 Rectangle r = Bounds;
                 for (UIContainer rParent = Parent; rParent != null; rParent = rParent.Parent)
                 {
-                    var loc = rParent.Location;
-                    r.Offset(loc.X, rParent.Location.Y);
+                    r.Offset(rParent.Location.X, rParent.Location.Y);
                 }
                 return r;
             }

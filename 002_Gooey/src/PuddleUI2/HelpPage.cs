@@ -97,10 +97,10 @@ namespace PuddleUI2
                 //Check all Screen tags for their name. If one is the same as page's name,
                 //grab the attribute of number of pages for that page's tut
 
-                string phantomElement = "ScreenName";
+                string screenNameElement = "ScreenName";
                 int currentPageNumber = 0;
 
-                _xmlReader = new XmlTextReader(@filename);
+                _xmlReader = new XmlTextReader(filename);
                 // With no resolver the reader does not fetch external DTDs or entities.
                 _xmlReader.XmlResolver = null;
                 bool currentlyReading = true;
@@ -114,7 +114,7 @@ namespace PuddleUI2
                         //Note start of element tag, which would be "<ScreenName>"
                         case XmlNodeType.Element:
                             {
-                                if (_xmlReader.Name == phantomElement)
+                                if (_xmlReader.Name == screenNameElement)
                                 {
                                     // Attributes are read by position, so their order in the file
                                     // matters and their names do not.
@@ -243,7 +243,6 @@ namespace PuddleUI2
 
         private void _scrollPages_SelectedIndexChanged(object sender, EventArgs e)
         {
-            int selIndex = _comboPageNav.SelectedIndex;
             // Index matches the page array because the combo holds exactly numberOfPages entries.
             _labelHelpText.Text = _contentRead[_comboPageNav.SelectedIndex];
             _lblPage.Text = string.Format("{0} / {1}", (_comboPageNav.SelectedIndex + 1), _comboPageNav.ItemCount);

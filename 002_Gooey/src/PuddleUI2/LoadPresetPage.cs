@@ -22,7 +22,7 @@ namespace PuddleUI2
             this.ListView.SelectedIndexChanged += new EventHandler(ListView_SelectedIndexChanged);
 
             this.Text = "Load";
-            Shown += new EventHandler(PresetSelectionPage_Shown);
+            Shown += new EventHandler(LoadPresetPage_Shown);
             Closed += new PageResultHandler(LoadPresetPage_Closed);
             
             // -1 means nothing has been loaded yet, so the first show has no selection.
@@ -34,7 +34,7 @@ namespace PuddleUI2
             Visuals.Root.NavigateTo("InstrumentEditor");
         }
 
-        private void PresetSelectionPage_Shown(object sender, EventArgs e)
+        private void LoadPresetPage_Shown(object sender, EventArgs e)
         {
             // Restores the highlight of the last loaded item when the page is reopened.
             this.ListView.SelectedIndex = _lastLoaded;

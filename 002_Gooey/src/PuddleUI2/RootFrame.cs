@@ -55,7 +55,7 @@ namespace PuddleUI2
 
             // Help pages are registered after the selection pages and before the studio load, save
             // and export pages.
-            SetupUpHelpPages();
+            SetupHelpPages();
 
             this.AddPage(new StudioLoadPage());
             this.AddPage(new StudioSavePage());
@@ -100,22 +100,22 @@ namespace PuddleUI2
         /// "StudioLoadPageHelp" maps to "StudioHelp", which is listed earlier, so seven pages are
         /// created, not eleven. Each target must stay ahead of its aliases.
         /// </summary>
-        private void SetupUpHelpPages()
+        private void SetupHelpPages()
         {
-            List<string> temp = new List<string>();
-            temp.Add("HomeHelp");
-            temp.Add("InstrumentEditorHelp");
-            temp.Add("StudioHelp");
-            temp.Add("StudioLoadPageHelp");
-            temp.Add("StudioSavePageHelp");
-            temp.Add("StudioExportPageHelp");
-            temp.Add("SettingsHelp");
-            temp.Add("LoadPresetHelp");
-            temp.Add("SavePresetHelp");
-            temp.Add("InstrumentSoundSelectionHelp");
-            temp.Add("TrackInstrumentSoundSelectionHelp");
+            List<string> helpPageNames = new List<string>();
+            helpPageNames.Add("HomeHelp");
+            helpPageNames.Add("InstrumentEditorHelp");
+            helpPageNames.Add("StudioHelp");
+            helpPageNames.Add("StudioLoadPageHelp");
+            helpPageNames.Add("StudioSavePageHelp");
+            helpPageNames.Add("StudioExportPageHelp");
+            helpPageNames.Add("SettingsHelp");
+            helpPageNames.Add("LoadPresetHelp");
+            helpPageNames.Add("SavePresetHelp");
+            helpPageNames.Add("InstrumentSoundSelectionHelp");
+            helpPageNames.Add("TrackInstrumentSoundSelectionHelp");
             _helpPages = new System.Collections.Hashtable();
-            foreach (string pageName in temp)
+            foreach (string pageName in helpPageNames)
             {
                 if (!_helpPages.ContainsKey(HelpPageConverter(pageName)))
                     _helpPages.Add(pageName, new HelpPage(pageName));
@@ -185,7 +185,7 @@ namespace PuddleUI2
                     _instrSelectionPage.Text = "Sound Selection - Up";
                     break;
             }
-            _instrSelectionPage.ListView.SelectedIndex = (int)CaxixiCore.Engine.GetInstrument(InstrumentType);
+            _instrSelectionPage.ListView.SelectedIndex = CaxixiCore.Engine.GetInstrument(InstrumentType);
         }
 
         private void ListView_SelectedIndexChanged(object sender, EventArgs e)
@@ -238,29 +238,29 @@ namespace PuddleUI2
              * Obtain & display the current value from the track.
              * 
              ****************************************************************/
-            int head = (int)_trackInstrSelectionPage.Tag;
+            int trackIndex = (int)_trackInstrSelectionPage.Tag;
             // Tag holds a zero-based track, so Tag 0 shows as "Track 1".
-            _trackInstrSelectionPage.Text = String.Format("Instrument Sound - Track {0}", head + 1);
+            _trackInstrSelectionPage.Text = String.Format("Instrument Sound - Track {0}", trackIndex + 1);
             // A ref argument must be assigned before the call.
             InstrumentSound instr = InstrumentSound.eNone;
-            CaxixiCore.Engine.ComposerGetTrackInstrumentSound(head, ref instr);
+            CaxixiCore.Engine.ComposerGetTrackInstrumentSound(trackIndex, ref instr);
             _trackInstrSelectionPage.ListView.SelectedIndex = (int)instr;
         }
 
         private void TrackSound_SelectedIndexChanged(object sender, EventArgs e)
         {
-            int head = (int)_trackInstrSelectionPage.Tag;
+            int trackIndex = (int)_trackInstrSelectionPage.Tag;
             int index = _trackInstrSelectionPage.ListView.SelectedIndex;
             CaxixiCore.Engine.PlayInstrumentSound(index);
             // The list position is cast to InstrumentSound, so SoundList order must follow the
             // enum order.
             InstrumentSound instr = (InstrumentSound)index;
-            CaxixiCore.Engine.ComposerSetTrackInstrumentSound(head, instr);
+            CaxixiCore.Engine.ComposerSetTrackInstrumentSound(trackIndex, instr);
             // The studio page redraws that track's button to show the new sound. It is skipped if
             // no studio page is registered.
             Page page = this.GetPage("Studio");
             if (page != null)
-                ((StudioPage)page).InvalidateTrackInstrumentButton(head);
+                ((StudioPage)page).InvalidateTrackInstrumentButton(trackIndex);
         }
 
         private void presetListView_SelectedIndexChanged(object sender, EventArgs e)

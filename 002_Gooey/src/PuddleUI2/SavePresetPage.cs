@@ -18,7 +18,7 @@ namespace PuddleUI2
 			ListView.BoundData = presetList;
 
       ListView.SelectedIndexChanged += new EventHandler(ListView_SelectedIndexChanged);
-			Shown += new EventHandler(PresetSelectionPage_Shown);
+			Shown += new EventHandler(SavePresetPage_Shown);
       Closed += new PageResultHandler(SavePresetPage_Closed);
       // Kept in a field so the same handler instance is passed every time the keyboard is shown.
       _keyboardCmdHandler = new KeyboardEventHandler(KeyboardCommandHandler);
@@ -30,7 +30,7 @@ namespace PuddleUI2
       Visuals.Root.NavigateTo("InstrumentEditor");
     }
 
-		private void PresetSelectionPage_Shown(object sender, System.EventArgs e)
+		private void SavePresetPage_Shown(object sender, System.EventArgs e)
 		{
       // No row looks selected until a slot has been picked.
       ListView.ShowSelection = false;

@@ -194,15 +194,13 @@ namespace PuddleUI2
         private void _autoTrim_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
             // The engine flag is the source of truth. The checkbox is set from it after the flip.
-            bool lFlag = CaxixiCore.Engine.RecorderAutoTrimFlag;
-            CaxixiCore.Engine.RecorderAutoTrimFlag = !lFlag;
+            CaxixiCore.Engine.RecorderAutoTrimFlag = !CaxixiCore.Engine.RecorderAutoTrimFlag;
             _btnAutoTrim.Checked = CaxixiCore.Engine.RecorderAutoTrimFlag;
         }
 
         private void _vibration_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
         {
-            bool vibrationFlag = CaxixiCore.Engine.Vibration;
-            CaxixiCore.Engine.Vibration = !vibrationFlag;
+            CaxixiCore.Engine.Vibration = !CaxixiCore.Engine.Vibration;
             _btnVibration.Checked = CaxixiCore.Engine.Vibration;
         }
 

@@ -61,8 +61,8 @@ namespace PuddleUI2
                 // "\Songs\my.song.tml" lists as "my".
                 string[] fileStrings = file.Split('\\', '/');
                 string name = fileStrings[fileStrings.Length-1];
-                string[] temp = name.Split('.');
-                _relPathFiles.Add(new ListItem(temp[0], "icons/icon_studio_file.png"));
+                string[] nameParts = name.Split('.');
+                _relPathFiles.Add(new ListItem(nameParts[0], "icons/icon_studio_file.png"));
             }
             ListView.BoundData = _relPathFiles;
         }

@@ -54,8 +54,8 @@ namespace PuddleUI2
         {
             _imgBackground = Gooey.Resources.Images["menu_background.png"];
             // These cached flags must be set before CreateComposerControls, because
-            // UpdateComposerStartButtonIcon reads them to decide whether the composer play button
-            // starts enabled.
+            // UpdateComposerStartButtonEnabled reads them to decide whether the composer play
+            // button starts enabled.
             _BackLoopOn = CaxixiCore.Engine.ComposerBackingLoopFlag;
             _MetronomeOn = CaxixiCore.Engine.ComposerMetronomeFlag;
 
@@ -128,11 +128,11 @@ namespace PuddleUI2
             _beatsComboBox.Size = new System.Drawing.Size(w, h);
             for (int i = _beatsStart; i <= _beatsEnd; i++)
             {
-                string num = " Beats";
+                string suffix = " Beats";
                 if (i == 1)
-                    num = " Beat";
+                    suffix = " Beat";
 
-                _beatsComboBox.AddItem(i.ToString() + num);
+                _beatsComboBox.AddItem(i.ToString() + suffix);
             }
             // Index is beats - 1 because the list starts at 1 beat, giving entries 0..7 for 1..8
             // beats.
@@ -169,7 +169,7 @@ namespace PuddleUI2
             _btnComposerPlay.MouseDown += new MouseEventHandler(_composerStartButton_MouseDown);
             // Sets whether this button is enabled, which depends on the metronome and backing-loop
             // flags cached above.
-            UpdateComposerStartButtonIcon();
+            UpdateComposerStartButtonEnabled();
             this.AddChild(_btnComposerPlay);
 
             x += iconW;
@@ -206,25 +206,25 @@ namespace PuddleUI2
         /// </summary>
         void UpdateButtonsComposerPlaying(bool iState)
         {
-            bool _enable_state = !iState;
+            bool enableState = !iState;
 
-            _tempoComboBox.Enabled = _enable_state;
-            _beatsComboBox.Enabled = _enable_state;
-            _btnMetronome.Enabled = _enable_state;
-            _btnLooper.Enabled = _enable_state;
-            _btnRecord.Enabled = _enable_state;
+            _tempoComboBox.Enabled = enableState;
+            _beatsComboBox.Enabled = enableState;
+            _btnMetronome.Enabled = enableState;
+            _btnLooper.Enabled = enableState;
+            _btnRecord.Enabled = enableState;
             _btnStop.Enabled = false;
 
             _btnComposerPlay.Checked = iState;
 
             for (int i = 0; i < _trackCount; ++i)
             {
-                _trackButtons[i].Enabled = _enable_state;
-                _trackBars[i].Enabled = _enable_state;
+                _trackButtons[i].Enabled = enableState;
+                _trackBars[i].Enabled = enableState;
             }
 
-            _btnLoad.Enabled = _enable_state;
-            _btnSave.Enabled = _enable_state;
+            _btnLoad.Enabled = enableState;
+            _btnSave.Enabled = enableState;
 
             if (iState)
             {
@@ -246,29 +246,29 @@ namespace PuddleUI2
         /// </summary>
         void UpdateButtonsRecorderRunning(bool iState)
         {
-            bool _enable_state = !iState;
+            bool enableState = !iState;
 
-            _tempoComboBox.Enabled = _enable_state;
-            _beatsComboBox.Enabled = _enable_state;
-            _btnMetronome.Enabled = _enable_state;
-            _btnLooper.Enabled = _enable_state;
+            _tempoComboBox.Enabled = enableState;
+            _beatsComboBox.Enabled = enableState;
+            _btnMetronome.Enabled = enableState;
+            _btnLooper.Enabled = enableState;
             
-            if (_enable_state)
-                UpdateComposerStartButtonIcon();
+            if (enableState)
+                UpdateComposerStartButtonEnabled();
             else
                 _btnComposerPlay.Enabled = false;
 
-            _btnRecord.Enabled = _enable_state;
+            _btnRecord.Enabled = enableState;
             _btnStop.Enabled = iState;
 
             for (int i = 0; i < _trackCount; ++i)
             {
-                _trackButtons[i].Enabled = _enable_state;
-                _trackBars[i].Enabled = _enable_state;
+                _trackButtons[i].Enabled = enableState;
+                _trackBars[i].Enabled = enableState;
             }
 
-            _btnLoad.Enabled = _enable_state;
-            _btnSave.Enabled = _enable_state;
+            _btnLoad.Enabled = enableState;
+            _btnSave.Enabled = enableState;
 
             if (iState)
             {
@@ -302,7 +302,7 @@ namespace PuddleUI2
             }
 
             _btnLooper.Checked = _BackLoopOn;
-            UpdateComposerStartButtonIcon();
+            UpdateComposerStartButtonEnabled();
         }
 
         /// <summary>
@@ -359,7 +359,7 @@ namespace PuddleUI2
                 _btnMetronome.Checked = _MetronomeOn;
             }
 
-            UpdateComposerStartButtonIcon();
+            UpdateComposerStartButtonEnabled();
         }
 
         public void InvalidateBeats()
@@ -521,9 +521,9 @@ namespace PuddleUI2
                 _trackBars[index] = new Trackbar();
                 _trackBars[index].InitializeTrack(beatCount * tickCount, track);
                 _trackBars[index].Location = new Point(x + _trackButtons[index].Size.Width + 7, y + 4);
-                // The Tag carries the track index that t_TickToggled reads back.
+                // The Tag carries the track index that _trackBar_TickToggled reads back.
                 _trackBars[index].Tag = index;
-                _trackBars[index].TickToggled += new TickEventHandler(t_TickToggled);
+                _trackBars[index].TickToggled += new TickEventHandler(_trackBar_TickToggled);
                 AddChild(_trackBars[index]);
 
                 y += _trackButtons[index].Size.Height + 4;
@@ -533,7 +533,6 @@ namespace PuddleUI2
             // create track control buttons
             w = 129;
             h = 43;
-            int th = h;
             int buttonCount = 3;
 
             _trackControlGridLayout = new GridLayout();
@@ -551,7 +550,7 @@ namespace PuddleUI2
             {
                 _trackControlButtons[btnIndex] = new Gooey.Button();
                 // Three square 43 px buttons fill the 129 px popup width (3 × 43 = 129).
-                _trackControlButtons[btnIndex].Size = new Size(th, th);
+                _trackControlButtons[btnIndex].Size = new Size(h, h);
                 _trackControlButtons[btnIndex].Clicked += new EventHandler(_trackButtonControl_Clicked);
                 _trackControlGridLayout.AddChild(_trackControlButtons[btnIndex]);
             }
@@ -567,7 +566,7 @@ namespace PuddleUI2
             AddChild(_trackControlGridLayout);
         }
 
-        void t_TickToggled(Trackbar sender, int index, int value)
+        void _trackBar_TickToggled(Trackbar sender, int index, int value)
         {
             int trackIndex = (int)sender.Tag;
             CaxixiCore.Engine.ComposerSetBeatValue(trackIndex, index, value);
@@ -668,10 +667,9 @@ namespace PuddleUI2
         }
 
         /// <summary>
-        /// Despite the name, this sets Enabled: composer play is usable only when the metronome or
-        /// the backing loop is on.
+        /// Composer play is usable only when the metronome or the backing loop is on.
         /// </summary>
-        void UpdateComposerStartButtonIcon()
+        void UpdateComposerStartButtonEnabled()
         {
             if (_MetronomeOn || _BackLoopOn)
                 _btnComposerPlay.Enabled = true;

@@ -46,10 +46,10 @@ namespace PuddleUI2
             _activeTickCount = _maxTicks;
             _tickValueArray = new int[_maxTicks];
             Size = new Size(192, 27);
-            MouseDown += new MouseEventHandler(Trackbar2_MouseDown);
+            MouseDown += new MouseEventHandler(Trackbar_MouseDown);
         }
 
-        void Trackbar2_MouseDown(object sender, MouseEventArgs e)
+        void Trackbar_MouseDown(object sender, MouseEventArgs e)
         {
             // For example, a press at X 30 gives 30 / 12 = 2, which is the third tick.
             int tickIndex = e.X / _tickWidth;
@@ -150,10 +150,9 @@ namespace PuddleUI2
         public override void Render()
         {
             int x, y;
-            Point pt = this.Location;
 
-            x = pt.X;
-            y = pt.Y;
+            x = this.Location.X;
+            y = this.Location.Y;
 
             // Every slot is drawn, disabled ones included, 12 pixels apart starting at the
             // control's location.
