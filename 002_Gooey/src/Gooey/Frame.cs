@@ -25,7 +25,7 @@ namespace Gooey
 
             _navigationBar = new PuddleUI2.NavigationBar();
             // Puts the navigation bar flush with the bottom of the 400-pixel-high area.
-            _navigationBar.Location = new Point(0, 400 - _navigationBar.Size.Height);
+            _navigationBar.Location = new Point(0, PuddleUI2.AppMetrics.ScreenHeight - _navigationBar.Size.Height);
             AddChild(_navigationBar);
 
             //Input pane (keyboard, etc)
@@ -33,7 +33,7 @@ namespace Gooey
             _keyboard.Closed += new PageResultHandler(_keyboard_Closed);
             _inputPane = new Canvas();
             _inputPane.Visible = false;
-            _inputPane.Size = new Size(240, 400);
+            _inputPane.Size = new Size(PuddleUI2.AppMetrics.ScreenWidth, PuddleUI2.AppMetrics.ScreenHeight);
 
             //Final touch
             _inputPane.AddChild(_keyboard);
@@ -45,7 +45,7 @@ namespace Gooey
             _popupPane = new Canvas();
             _popupPane.Visible = false;
             _popupPane.Location = new Point(0, 0);
-            _popupPane.Size = new Size(240, 400);
+            _popupPane.Size = new Size(PuddleUI2.AppMetrics.ScreenWidth, PuddleUI2.AppMetrics.ScreenHeight);
             AddChild(_popupPane);
 
             _prevPage = "";

@@ -21,7 +21,7 @@ namespace Gooey
 
         public TextInputDialog() : base("TextInputDialog")
         {
-            Size = new Size(240, 400);
+            Size = new Size(PuddleUI2.AppMetrics.ScreenWidth, PuddleUI2.AppMetrics.ScreenHeight);
             _textBox = new Textbox();
             AddChild(_textBox);
             Layout.CenterHorizontal(_textBox);

@@ -21,7 +21,7 @@ namespace PuddleUI2
 		public Messagebox(MessageboxType type) : base("MessageBox")
 		{
 			BackgroundImage = Resources.Images["dim_overlay.png"];
-			Size = new Size(240, 400);
+			Size = new Size(AppMetrics.ScreenWidth, AppMetrics.ScreenHeight);
 
 			StringFormat sf = new StringFormat();
 			sf.Alignment = StringAlignment.Near;

@@ -17,7 +17,7 @@ namespace PuddleUI2
 
         public NavigationBar()
         {
-            Size = new Size(240, 52);
+            Size = new Size(AppMetrics.ScreenWidth, 52);
             Size padding = new Size(14, 14);
             // Worked numbers: itemX starts at 23, itemH = 52 - 28 = 24, and each step is 24 + 28 =
             // 52. That gives x = 23, 75, 127 and 179.

@@ -30,7 +30,7 @@ namespace PuddleUI2
             // Starts true so the first Suspend call acts; Suspend and Resume each run only on a
             // state change, so repeated calls are no-ops.
             _isStarted = true;
-            this.Size = new Size(240, 400);
+            this.Size = new Size(AppMetrics.ScreenWidth, AppMetrics.ScreenHeight);
 
             this.AddPage(new HomePage());
             this.AddPage(new InstrumentEditorPage());

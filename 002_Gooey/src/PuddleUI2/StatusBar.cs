@@ -31,7 +31,7 @@ namespace PuddleUI2
             Engine_ComposerPlayChanged( CaxixiCore.Engine.ComposerPlaying() );
             Engine_VibrationChanged( CaxixiCore.Engine.Vibration );
 
-            Size = new Size(240, 28);
+            Size = new Size(AppMetrics.ScreenWidth, 28);
 
             Size pad = new Size( 12, 5 );
             int x = pad.Width;

@@ -540,7 +540,7 @@ namespace PuddleUI2
             _trackControlGridLayout.Rows = 1;
             // While hidden, the popup is parked at (240, 0). The same spot is restored after each
             // popup action.
-            _trackControlGridLayout.Location = new Point(_tempoEnd, 0);
+            _trackControlGridLayout.Location = new Point(AppMetrics.ScreenWidth, 0);
             _trackControlGridLayout.Size = new Size(w, h);
             _trackControlGridLayout.BackgroundImage = Gooey.Visuals.LoadImage("studio_popup_bg.png");
             _trackControlGridLayout.Visible = false;
@@ -623,7 +623,7 @@ namespace PuddleUI2
             }
 
             _trackControlGridLayout.Visible = false;
-            _trackControlGridLayout.Location = new Point(_tempoEnd, 0);
+            _trackControlGridLayout.Location = new Point(AppMetrics.ScreenWidth, 0);
         }
 
         void _tempoComboBox_SelectedIndexChanged(object sender, EventArgs e)
